@@ -149,7 +149,7 @@ namespace RobotRiot
                             else
                                 tile = map.mapLayers[0].GetCellIndex(r, i);
 
-                            if (flag && tile.walkable != Walkability.Pass)
+                            if (flag && tile.walkable != Walkability.Unknown)
                             {
                                 Rect2.X = r << 5;
                                 Rect2.Y = i << 5;

@@ -26,6 +26,11 @@ namespace RobotRiot
         /// </summary>
         public static int PlayerHealth = 10;
         public static int MaxPlayerHealth = 10;
+
+        /// <summary>
+        /// Tiles are 32 pixels square.
+        /// </summary>
+        public const int TileSize = 32;
         public static DRSpriteFont scorefont;
 
         public static Texture2D scoretex;

@@ -7,9 +7,7 @@ using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using NorriNex;
 using RobotRiot.Tile_Engine;
-using RobotRiot.Menus;
 using RobotRiot.Misc;
-using RobotRiot.Creatures;
 namespace RobotRiot
 {
     public partial class Game1 : Microsoft.Xna.Framework.Game

@@ -245,7 +245,7 @@ namespace RobotRiot
 
                         // Only cells that were actually read and are not NotWalkable are tested
                         // against the 7x3 shot rectangle.
-                        if (fail && cell.walkable != Walkability.NotWalkable)
+                        if (fail && cell.walkable != Walkability.Unknown)
                         {
                             // Create the rectangle for the tile being checked
                             mask.X = t << 5;

@@ -1,6 +1,5 @@
 using System;
 using RobotRiot.Tile_Engine;
-using RobotRiot.Classes;
 
 
 using Microsoft.Xna.Framework;
@@ -10,11 +9,9 @@ using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
-using Microsoft.Xna.Framework.Storage;
 
 
 using NorriNex;
-using PureForm;
 namespace RobotRiot
 {
     /// <summary>

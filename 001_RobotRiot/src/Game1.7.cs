@@ -55,7 +55,7 @@ namespace RobotRiot
             {
                 // The fade to black rises by 0.05 per frame, reaching 1.0 after 20 frames. The
                 // transition fires on the frame alpha reaches 1.0 and MenuFade is turned off.
-                Textures.fadeScreen(new Color(0, 0, 0, (byte)(DataRegistry.AlphaFade * 255)), 480, 320);
+                Textures.fadeScreen(new Color(0, 0, 0, (int)(byte)(DataRegistry.AlphaFade * 255)), 480, 320);
                 DataRegistry.AlphaFade += 0.05f;
                 if (DataRegistry.AlphaFade >= 1.0f)
                 {
@@ -310,7 +310,7 @@ namespace RobotRiot
             Textures.begin();
             if (MenuFade == true)
             {
-                Textures.fadeScreen(new Color(0, 0, 0, (byte)(DataRegistry.AlphaFade * 255)), 480, 320);
+                Textures.fadeScreen(new Color(0, 0, 0, (int)(byte)(DataRegistry.AlphaFade * 255)), 480, 320);
                 DataRegistry.AlphaFade += 0.05f;
                 if (DataRegistry.AlphaFade >= 1.0f)
                 {
@@ -318,7 +318,7 @@ namespace RobotRiot
                     DataRegistry.DeltaCount = 0;
                     // Unlike the credits, the company splash goes straight to the title state when
                     // its fade ends.
-                    GameState = (int)Elements.GameState.TITLESPLASH;
+                    GameState = MenuTitleScreen;
                 }
 
             }
@@ -529,7 +529,7 @@ namespace RobotRiot
             // then leaves AlphaFade at 1.0, ready for the next flash.
             if (DataRegistry.HitMine == true)
             {
-                Textures.fadeScreen(new Color(255, 255, 255, (byte)(DataRegistry.AlphaFade * 255)), ScreenW, ScreenH);
+                Textures.fadeScreen(new Color(255, 255, 255, (int)(byte)(DataRegistry.AlphaFade * 255)), ScreenW, ScreenH);
                 DataRegistry.AlphaFade -= 0.02f;
                 if (DataRegistry.AlphaFade <= 0)
                 {
@@ -541,7 +541,7 @@ namespace RobotRiot
             // alpha drops 0.04 per frame.
             if (DataRegistry.PowerCoreDestroyed == true)
             {
-                Textures.fadeScreen(new Color(255, 255, 255, (byte)(DataRegistry.AlphaFade * 255)), ScreenW, ScreenH);
+                Textures.fadeScreen(new Color(255, 255, 255, (int)(byte)(DataRegistry.AlphaFade * 255)), ScreenW, ScreenH);
                 DataRegistry.AlphaFade -= 0.02f;
                 if (DataRegistry.AlphaFade <= 0)
                 {
@@ -578,7 +578,7 @@ namespace RobotRiot
                 }
                 // The menu's current alpha is used as the text alpha, so the numbers fade in and
                 // out together with PassedMenu.
-                DataRegistry.font8x.DrawText("" + diamondScore.ToString(), new Vector2(417, 115), new Color(255, 255, 255, (byte)(PassedMenu.GetAlpha() * 255)), true);
+                DataRegistry.font8x.DrawText("" + diamondScore.ToString(), new Vector2(417, 115), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
                 // Time2250 stays 0 when the time limit is passed, so the total below only ever
                 // adds a time bonus the player earned.
@@ -590,12 +590,12 @@ namespace RobotRiot
                 if (120 - ElapsedTime > 0)
                 {
                     Time2250 = (int)((120 - ElapsedTime) * 10);
-                    DataRegistry.font8x.DrawText("" + Time2250.ToString(), new Vector2(417, 129), new Color(255, 255, 255, (byte)(PassedMenu.GetAlpha() * 255)), true);
+                    DataRegistry.font8x.DrawText("" + Time2250.ToString(), new Vector2(417, 129), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
                 }
                 else
                 {
-                    DataRegistry.font8x.DrawText("0", new Vector2(417, 129), new Color(255, 255, 255, (byte)(PassedMenu.GetAlpha() * 255)), true);
+                    DataRegistry.font8x.DrawText("0", new Vector2(417, 129), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
                 }
 
                 //life bonus
@@ -603,14 +603,14 @@ namespace RobotRiot
                 // Each remaining life is worth 2000: 3 lives give 6000. A negative Lifes value
                 // would make this bonus negative and lower the total.
                 LifeBonus = DataRegistry.Lifes * 2000;
-                DataRegistry.font8x.DrawText("" + LifeBonus.ToString(), new Vector2(417, 143), new Color(255, 255, 255, (byte)(PassedMenu.GetAlpha() * 255)), true);
+                DataRegistry.font8x.DrawText("" + LifeBonus.ToString(), new Vector2(417, 143), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
                 int PerfectPlayBonus = 0;
                 if (PerfectPlay == true)
                 {
                     PerfectPlayBonus = (int)(20000);
                 }
-                DataRegistry.font8x.DrawText("" + PerfectPlayBonus.ToString(), new Vector2(417, 157), new Color(255, 255, 255, (byte)(PassedMenu.GetAlpha() * 255)), true);
+                DataRegistry.font8x.DrawText("" + PerfectPlayBonus.ToString(), new Vector2(417, 157), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
                 int TotalScore = 0;
                 TotalScore = diamondScore + Time2250 + LifeBonus + PerfectPlayBonus;
 
@@ -622,10 +622,10 @@ namespace RobotRiot
                     DataRegistry.Score.AddScore(TotalScore);
                     ScoreAdded = true;
                 }
-                DataRegistry.font8x.DrawText("" + TotalScore.ToString(), new Vector2(417, 171), new Color(255, 255, 255, (byte)(PassedMenu.GetAlpha() * 255)), true);
+                DataRegistry.font8x.DrawText("" + TotalScore.ToString(), new Vector2(417, 171), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
                 // The running score is read after AddScore, so it already includes TotalScore from
                 // the first frame the menu shows.
-                DataRegistry.font8x.DrawText("" + DataRegistry.Score.GetScore().ToString(), new Vector2(417, 195), new Color(255, 255, 255, (byte)(PassedMenu.GetAlpha() * 255)), true);
+                DataRegistry.font8x.DrawText("" + DataRegistry.Score.GetScore().ToString(), new Vector2(417, 195), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
 
             }
@@ -643,7 +643,7 @@ namespace RobotRiot
                 // The crashed ship has 2 levels and starts its row at x = 198, while other ships
                 // have 5 levels starting at x = 78. Frames are spaced 80 apart: 78, 158, 238, 318,
                 // 398.
-                if (DataRegistry.SelectedShip == (int)RobotRiot.Elements.MySelectedShip.CRASHEDSHIP)
+                if (DataRegistry.SelectedShip == 0)
                 {
                     loc.X = 198;
                     loc.Y = 223;
@@ -656,7 +656,7 @@ namespace RobotRiot
            
   
             int NumberOfLevels = 5;
-            if (DataRegistry.SelectedShip == (int)RobotRiot.Elements.MySelectedShip.CRASHEDSHIP)
+            if (DataRegistry.SelectedShip == 0)
             {
                 NumberOfLevels = 2;
             }

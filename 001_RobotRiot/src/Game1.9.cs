@@ -8,7 +8,6 @@ using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Media;
 using NorriNex;
 using Microsoft.Xna.Framework.Design;
-using Microsoft.Xna.Framework.Storage;
 
 namespace RobotRiot
 {

@@ -6,8 +6,6 @@ using Microsoft.Xna.Framework;
 using NorriNex;
 
 using RobotRiot;
-using RobotRiot.Weapons;
-using RobotRiot.WorldStates;
 using RobotRiot.Misc;
 using RobotRiot.Tile_Engine;
 

@@ -2,7 +2,6 @@ using NorriNex;
 using RobotRiot.Misc;
 using RobotRiot.Tile_Engine;
 using Microsoft.Xna.Framework;
-using RobotRiot.DataSystems;
 
 namespace RobotRiot
 {

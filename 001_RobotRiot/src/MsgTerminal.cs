@@ -162,12 +162,12 @@ namespace RobotRiot
                 // text goes 26 pixels below the panel top.
                 pnl_pos.Y = (int)(Position.Y - 22.5 - 80D - cam.position.Y);
 
-                Textures.draw(ThemeAtlas.Texture, pnl_pos, bgsrc, new Color(255, 255, 255, (byte)(MsgAlpha * 255)));
+                Textures.draw(ThemeAtlas.Texture, pnl_pos, bgsrc, new Color(255, 255, 255, (int)(byte)(MsgAlpha * 255)));
 
                 int center = (int)(Position.X - (width * 0.5) - cam.position.X);
                 DataRegistry.font10x.DrawText(Message,
                                               new Vector2((float)center, (float)pnl_pos.Y + 26),
-                                              new Color(255, 255, 255, (byte)(MsgAlpha * 255)));
+                                              new Color(255, 255, 255, (int)(byte)(MsgAlpha * 255)));
             }
         }
 

@@ -581,7 +581,7 @@ namespace RobotRiot
                                 cellIndex = map.mapLayers[0].GetCellIndex(xIndex, yIndex);
                             }
 
-                            if (checkMe && cellIndex.walkable != Walkability.Walkable)
+                            if (checkMe && cellIndex.walkable != Walkability.Unknown)
                             { // we are now directly on a block;
 
                                 

@@ -236,7 +236,7 @@ namespace RobotRiot
                         tile = Map.mapLayers[0].GetCellIndex(x, y);
                     }
 
-                    if (validTile && tile.walkable != Walkability.Empty)
+                    if (validTile && tile.walkable != Walkability.Unknown)
                     {
                         tilerect.X = x << 5;
                         tilerect.Y = y << 5;
@@ -502,7 +502,7 @@ namespace RobotRiot
                 {
 
                     Tile Ret = map.mapLayers[0].GetCellIndex((int)(x + (i * ratio)), (y + i));
-                    if (Ret.walkable != Walkability.Empty)
+                    if (Ret.walkable != Walkability.Unknown)
                     {
                         return false;
                     }
@@ -530,7 +530,7 @@ namespace RobotRiot
                 for (int i = 0; i != w; i += d1)
                 {
                     Tile Ret = map.mapLayers[0].GetCellIndex((x + i), (int)(y + (i * ratio)));
-                    if (Ret.walkable != Walkability.Empty)
+                    if (Ret.walkable != Walkability.Unknown)
                     {
                         return false;
                     }

@@ -281,7 +281,7 @@ namespace RobotRiot
                             cell = map.mapLayers[0].GetCellIndex(i, j);
                         }
 
-                        if (validCell && cell.walkable != Tile_Engine.Walkability.Walkable)
+                        if (validCell && cell.walkable != Tile_Engine.Walkability.Unknown)
                         {
                             rect.X = i << 5;
                             rect.Y = j << 5;
@@ -592,7 +592,7 @@ namespace RobotRiot
                 while (y_off != longLen)
                 {
 
-                    if (map.mapLayers[0].GetCellIndex((int)(x + (y_off * decInc)), y + y_off).walkable != Tile_Engine.Walkability.Walkable)
+                    if (map.mapLayers[0].GetCellIndex((int)(x + (y_off * decInc)), y + y_off).walkable != Tile_Engine.Walkability.Unknown)
                     {
                         return false;
                     }
@@ -619,7 +619,7 @@ namespace RobotRiot
                 while (x_off != longLen)
                 {
 
-                    if (map.mapLayers[0].GetCellIndex(x + x_off, (int)y + (x_off * decInc)).walkable != Tile_Engine.Walkability.Walkable)
+                    if (map.mapLayers[0].GetCellIndex(x + x_off, (int)y + (x_off * decInc)).walkable != Tile_Engine.Walkability.Unknown)
                     {
                         return false;
                     }

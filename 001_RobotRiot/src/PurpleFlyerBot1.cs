@@ -255,7 +255,7 @@ namespace RobotRiot
                         }
 
                         //we can ignore collisions with walk-through tiles!
-                        if (currTile.walkable != Walkability.Open)
+                        if (currTile.walkable != Walkability.Unknown)
                         {
                             // A shift by 5 is a multiply by 32, which turns the tile index into
                             // the tile's pixel origin.
@@ -540,7 +540,7 @@ namespace RobotRiot
                 for (int i = 0; i != w; i += step)
                 {
                     //check if player can see the x/y tile, including bot sprite size tiles
-                    if (CurrTileMap.mapLayers[0].GetCellIndex((int)(x + i * slope), (y + i)).walkable != Walkability.Open)
+                    if (CurrTileMap.mapLayers[0].GetCellIndex((int)(x + i * slope), (y + i)).walkable != Walkability.Unknown)
                     {
                         return false;
                     }
@@ -567,7 +567,7 @@ namespace RobotRiot
                 for (int i = 0; i != w; i += step)
                 {
                     //check if player can see the x/y tile, including bot sprite size tiles
-                    if (CurrTileMap.mapLayers[0].GetCellIndex((x + i), (int)(y + i * slope)).walkable != Walkability.Open)
+                    if (CurrTileMap.mapLayers[0].GetCellIndex((x + i), (int)(y + i * slope)).walkable != Walkability.Unknown)
                     {
                         return false;
                     }

@@ -213,7 +213,7 @@ namespace RobotRiot
                         }
                         if (valid)
                         {
-                            if (cell.walkable != Walkability.Clear)
+                            if (cell.walkable != Walkability.Unknown)
                             {
                                 // Shift by 5 multiplies by 32, giving the tile's pixel origin.
                                 r.X = x << 5;

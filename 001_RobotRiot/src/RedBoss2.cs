@@ -4,7 +4,6 @@ using NorriNex;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
-using NorriNex.Primitives;
 using RobotRiot.Misc;
 using Microsoft.Xna.Framework.Content;
 using Microsoft.Xna.Framework.Media;

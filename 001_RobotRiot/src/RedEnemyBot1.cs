@@ -33,6 +33,7 @@ namespace RobotRiot
         int AttackDelay;
         bool IsDieing;
         int MyState;
+        static class MyStates { public const int Wander = 0, Combat = 1, Guard = 2; }
         int GuardTimer;
         int LastSeenCount;
 
@@ -207,12 +208,12 @@ namespace RobotRiot
                         {
                             index = map.mapLayers[0].GetCellIndex(j, i);
                         }
-                        if (SetTile == true && index.walkable != Walkability.Walkable)
+                        if (SetTile == true && index.walkable != Walkability.Unknown)
                         {
                             CheckRect.X = j << 5;
                             CheckRect.Y = i << 5;
-                            CheckRect.Width = Res.TileWidth;
-                            CheckRect.Height = Res.TileHeight;
+                            CheckRect.Width = DataRegistry.TileSize;
+                            CheckRect.Height = DataRegistry.TileSize;
                             Vector2 f = Collisions.GetIntersectionDepth(new DRRectangle(bullet.Location.X, bullet.Location.Y, 23, 5), CheckRect);
                             // Only a horizontal overlap counts; a box touching a tile purely
                             // vertically is ignored.
@@ -222,13 +223,13 @@ namespace RobotRiot
                                 {
                                     // checkOffs is the column inside the tile used to look up the
                                     // height profile, clamped to 0..TileWidth-1.
-                                    checkOffs = System.Math.Abs((bullet.Location.X + 23) - j * Res.TileWidth);
+                                    checkOffs = System.Math.Abs((bullet.Location.X + 23) - j * DataRegistry.TileSize);
                                 }
                                 else
                                 {
-                                    checkOffs = System.Math.Abs(bullet.Location.X - (j * Res.TileWidth));
+                                    checkOffs = System.Math.Abs(bullet.Location.X - (j * DataRegistry.TileSize));
                                 }
-                                if (checkOffs >= Res.TileWidth) checkOffs = Res.TileWidth - 1;
+                                if (checkOffs >= DataRegistry.TileSize) checkOffs = DataRegistry.TileSize - 1;
                                 // tile_id is 1-based into the height table, so a tile id of 0 here
                                 // would index -1.
                                 int height = heights[index.tile_id - 1, checkOffs];
@@ -236,8 +237,8 @@ namespace RobotRiot
                                 {
                                     // Surface row inside the tile: a height of 10 on a 32 tile
                                     // gives y 22 from the top.
-                                    int y = (int)Res.TileWidth - height;
-                                    float Test = ((i * Res.TileWidth) + y) - Res.TileWidth;
+                                    int y = (int)DataRegistry.TileSize - height;
+                                    float Test = ((i * DataRegistry.TileSize) + y) - DataRegistry.TileSize;
                                     // The bullet only breaks when more than 25 pixels from Test,
                                     // so a shot flying just over a low slope passes on.
                                     if (System.Math.Abs(bullet.Location.Y - Test) > 25)
@@ -439,7 +440,7 @@ namespace RobotRiot
                 // The target cell itself is never tested, since the loop stops when i reaches x.
                 while (i != x)
                 {
-                    if (map.mapLayers[0].GetCellIndex((int)(x1 + (i * slope)), y1 + i).walkable != Walkability.Walkable) return false;
+                    if (map.mapLayers[0].GetCellIndex((int)(x1 + (i * slope)), y1 + i).walkable != Walkability.Unknown) return false;
                     for (int a = 0; a < map.Crates.Count; a++)
                     {
                         Crate g = map.Crates[a];
@@ -461,7 +462,7 @@ namespace RobotRiot
                 int i = 0;
                 while (i != x)
                 {
-                    if (map.mapLayers[0].GetCellIndex(x1 + i, (int)(y1 + (i * slope))).walkable != Walkability.Walkable) return false;
+                    if (map.mapLayers[0].GetCellIndex(x1 + i, (int)(y1 + (i * slope))).walkable != Walkability.Unknown) return false;
                     for (int a = 0; a < map.Crates.Count; a++)
                     {
                         Crate g = map.Crates[a];

@@ -328,7 +328,7 @@ namespace RobotRiot
 
 
 
-                        if ((noException) && (tile.walkable!= Walkability.Open))
+                        if ((noException) && (tile.walkable!= Walkability.Unknown))
                         {
                             //using temp rectangles to be more memory efficient.    
                             rect.X = j<<5;
@@ -893,7 +893,7 @@ namespace RobotRiot
                 // deltaX.
                 for (int i = 0; i != deltaX; i += step)
                 {
-                    if (tileMap.mapLayers[0].GetCellIndex((int)(x + i * result), y + i).walkable != Walkability.Open)
+                    if (tileMap.mapLayers[0].GetCellIndex((int)(x + i * result), y + i).walkable != Walkability.Unknown)
                     {
                         return false;
                     }
@@ -925,7 +925,7 @@ namespace RobotRiot
                 for (int i = 0; i != deltaX; i += step)
                 {
 
-                    if (tileMap.mapLayers[0].GetCellIndex(x + i, (int)(y + i * result)).walkable != Walkability.Open)
+                    if (tileMap.mapLayers[0].GetCellIndex(x + i, (int)(y + i * result)).walkable != Walkability.Unknown)
                     {
                         return false;
                     }

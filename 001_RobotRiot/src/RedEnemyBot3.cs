@@ -5,7 +5,6 @@ using RobotRiot.Misc;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Input;
 using Microsoft.Xna.Framework.Audio;
-using NorriNex.Particles;
 using RobotRiot.Tile_Engine;
 
 

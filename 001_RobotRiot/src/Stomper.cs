@@ -3,7 +3,6 @@ using System.IO;
 
 using Microsoft.Xna.Framework;
 
-using RobotRiot.Screens;
 using RobotRiot.Misc;
 using NorriNex;
 

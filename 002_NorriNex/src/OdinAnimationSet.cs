@@ -95,6 +95,14 @@ namespace NorriNex
 				}
 
 				/// <summary>
+				/// Sets a looping animation.
+				/// </summary>
+				public void SetAnimation (string name)
+				{
+						SetAnimation (name, true);
+				}
+
+				/// <summary>
 				/// Setting the animation already playing is a no-op, so loops are not restarted. An
 				/// unknown name throws KeyNotFoundException.
 				/// </summary>
@@ -353,7 +361,7 @@ namespace NorriNex
 										{
 												Textures.draw(SpriteData.Texture, 
 														new DRRectangle(point1.X, point1.Y, rect.Width, rect.Height),
-														rect, new Color(255,255,255,(byte)(AlphaValue*255)), 0f, 1.0f, false, false, false);
+														rect, new Color(255,255,255,(int)(byte)(AlphaValue*255)), 0f, 1.0f, false, false, false);
 										}
 										else 
 										{
@@ -381,6 +389,16 @@ namespace NorriNex
 						}
 
 						return 0;
+				}
+
+				public static OdinAnimationSet LoadAnimationSet (string filename, SpriteSheet sheet)
+				{
+						return LoadAnimationSet (filename, sheet, null, null);
+				}
+
+				public static OdinAnimationSet LoadAnimationSet (string filename, SpriteSheet sheet, AnimationFinishedCallBack fcb)
+				{
+						return LoadAnimationSet (filename, sheet, fcb, null);
 				}
 
 				/// <summary>

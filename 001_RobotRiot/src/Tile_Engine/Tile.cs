@@ -21,6 +21,13 @@ namespace RobotRiot.Tile_Engine
         public int tile_id;
         public Walkability walkable;
         public int animating_index;
+
+        public Tile(Walkability walkable, int tile_id)
+        {
+            this.walkable = walkable;
+            this.tile_id = tile_id;
+            animating_index = -1;
+        }
     }
 
     /// <summary>
