@@ -146,6 +146,7 @@ namespace RobotRiot
             graphics = new GraphicsDeviceManager(this);
             graphics.PreferredBackBufferWidth = 1280;
             graphics.PreferredBackBufferHeight = 720;
+            graphics.PreferHalfPixelOffset = true;
 
             IsFixedTimeStep = true;
 

@@ -1,0 +1,114 @@
+using System;
+using System.IO;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using NorriNex;
+using Xunit;
+
+namespace RobotRiot.Tests
+{
+    public class TexturesTests
+    {
+        /// <summary>
+        /// The smallest game that gives a GraphicsDevice, set up like Game1 with XNA's half-pixel rule.
+        /// </summary>
+        private class DeviceGame : Game
+        {
+            public DeviceGame()
+            {
+                GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
+                graphics.PreferredBackBufferWidth = 1280;
+                graphics.PreferredBackBufferHeight = 720;
+                graphics.PreferHalfPixelOffset = true;
+            }
+        }
+
+        // Texel (x, y) of the 8x8 test texture; its last column is transparent.
+        private static Color Texel(int x, int y)
+        {
+            return x == 7 ? new Color(0, 0, 0, 0) : new Color(x * 32, y * 32, 200, 255);
+        }
+
+        // What a pixel of colour c becomes under the fade (0, 0, 255, 128) with NonPremultiplied blending.
+        private static Color Faded(Color c)
+        {
+            float a = 128 / 255f;
+            return new Color((int)Math.Round(c.R * (1 - a)), (int)Math.Round(c.G * (1 - a)), (int)Math.Round(255 * a + c.B * (1 - a)));
+        }
+
+        private static void AssertPixel(Color expected, Color[] pixels, int x, int y)
+        {
+            Color actual = pixels[y * 480 + x];
+            bool close = Math.Abs(actual.R - expected.R) <= 1 && Math.Abs(actual.G - expected.G) <= 1 && Math.Abs(actual.B - expected.B) <= 1;
+            Assert.True(close, $"pixel ({x},{y}): expected {expected}, got {actual}");
+        }
+
+        [Fact]
+        public void TexturedSolidAndFadeQuadsLandOnTheRightPixels()
+        {
+            // Not disposed: Textures keeps the first device for the whole run, and Game.Dispose
+            // would also shut MonoGame's audio down for the tests that follow.
+            DeviceGame game = new DeviceGame();
+            game.RunOneFrame();
+            GraphicsDevice device = game.GraphicsDevice;
+            DRCore.Init(device);
+
+            // Textures loads only through Content\, so the test texture is written there first.
+            Color[] texels = new Color[64];
+            for (int y = 0; y < 8; y++)
+            {
+                for (int x = 0; x < 8; x++)
+                {
+                    texels[y * 8 + x] = Texel(x, y);
+                }
+            }
+            using (Texture2D source = new Texture2D(device, 8, 8))
+            {
+                source.SetData(texels);
+                string dir = Path.Combine(AppContext.BaseDirectory, "Content", "TexturesTests");
+                Directory.CreateDirectory(dir);
+                using (Stream file = File.Create(Path.Combine(dir, "grid.png")))
+                {
+                    source.SaveAsPng(file, 8, 8);
+                }
+            }
+            Texture2D texture = Textures.getTexture("TexturesTests\\grid.png");
+
+            // As Game1.Draw: the 480x320 target, the screen's quads, then a fade in its own batch.
+            RenderTarget2D target = new RenderTarget2D(device, 480, 320);
+            device.SetRenderTarget(target);
+            Textures.SetViewPort(480, 320);
+            Textures.begin();
+            device.Clear(Color.Black);
+            Textures.draw(texture, new Point(10, 20), new DRRectangle(0, 0, 8, 8));
+            Textures.draw(texture, new DRRectangle(100, 50, 8, 8), new DRRectangle(0, 0, 8, 8), new Color(255, 255, 255, 255), 0f, 1.0f, false, false, true);
+            Textures.end();
+            Textures.begin();
+            Textures.fadeScreen(new Color(0, 0, 255, 128), 480, 320);
+            Textures.end();
+            device.SetRenderTarget(null);
+
+            Color[] pixels = new Color[480 * 320];
+            target.GetData(pixels);
+            Color background = Faded(Color.Black);
+
+            // Each texel lands 1:1, upright, on pixels 10..17 x 20..27; the solid quad is white
+            // wherever the texture is not transparent.
+            for (int y = 0; y < 8; y++)
+            {
+                for (int x = 0; x < 8; x++)
+                {
+                    AssertPixel(x == 7 ? background : Faded(Texel(x, y)), pixels, 10 + x, 20 + y);
+                    AssertPixel(x == 7 ? background : Faded(Color.White), pixels, 100 + x, 50 + y);
+                }
+            }
+            AssertPixel(background, pixels, 9, 20);
+            AssertPixel(background, pixels, 10, 19);
+            AssertPixel(background, pixels, 10, 28);
+            AssertPixel(background, pixels, 99, 50);
+            AssertPixel(background, pixels, 100, 58);
+            AssertPixel(new Color(0, 0, 128), pixels, 479, 319);
+            target.Dispose();
+        }
+    }
+}
