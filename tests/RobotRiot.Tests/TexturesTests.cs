@@ -7,20 +7,14 @@ using Xunit;
 
 namespace RobotRiot.Tests
 {
+    [Collection("Game")]
     public class TexturesTests
     {
-        /// <summary>
-        /// The smallest game that gives a GraphicsDevice, set up like Game1 with XNA's half-pixel rule.
-        /// </summary>
-        private class DeviceGame : Game
+        private readonly GameFixture fixture;
+
+        public TexturesTests(GameFixture fixture)
         {
-            public DeviceGame()
-            {
-                GraphicsDeviceManager graphics = new GraphicsDeviceManager(this);
-                graphics.PreferredBackBufferWidth = 1280;
-                graphics.PreferredBackBufferHeight = 720;
-                graphics.PreferHalfPixelOffset = true;
-            }
+            this.fixture = fixture;
         }
 
         // Texel (x, y) of the 8x8 test texture; its last column is transparent.
@@ -46,12 +40,7 @@ namespace RobotRiot.Tests
         [Fact]
         public void TexturedSolidAndFadeQuadsLandOnTheRightPixels()
         {
-            // Not disposed: Textures keeps the first device for the whole run, and Game.Dispose
-            // would also shut MonoGame's audio down for the tests that follow.
-            DeviceGame game = new DeviceGame();
-            game.RunOneFrame();
-            GraphicsDevice device = game.GraphicsDevice;
-            DRCore.Init(device);
+            GraphicsDevice device = fixture.Device;
 
             // Textures loads only through Content\, so the test texture is written there first.
             Color[] texels = new Color[64];
