@@ -13,8 +13,16 @@ namespace RobotRiot.Tests
     /// Loads the shipped XACT files through AudioManager, as Game1.LoadContent does, and checks
     /// the cues the game names and the way the two themes replace each other.
     /// </summary>
+    [Collection("Game")]
     public class AudioTests
     {
+        private readonly GameFixture fixture;
+
+        public AudioTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
         private static readonly string[] Themes = { "menutheme", "maintheme" };
         private static readonly string[] Effects = { "botshot", "laser", "hit1", "death", "smallexplosion", "bigexplosion", "rockets" };
 
@@ -22,15 +30,15 @@ namespace RobotRiot.Tests
         private const double PastWaveLengthSeconds = 1.2;
 
         /// <summary>
-        /// The Game is left undisposed on purpose: Game.Dispose shuts OpenAL down for the whole
-        /// process (SoundEffect.PlatformShutdown) and MonoGame never starts it again. Only the
-        /// AudioManager component is disposed, which also disposes the streaming bank.
+        /// Hosted by the run's one game: a second Game would open a second SDL window and GL
+        /// context in the process. Only the AudioManager component is disposed, which also disposes
+        /// the streaming bank.
         /// </summary>
-        private static GameComponent Initialize()
+        private GameComponent Initialize()
         {
-            Game game = new Game();
+            Game game = fixture.Game;
             AudioManager.Initialize(game, "Content//Data//Sound//Sound.xgs", "Content/Data//Sound//Music Bank.xwb", "Content/Data//Sound//Wave Bank.xwb", "Content/Data//Sound//Sound Bank.xsb");
-            return game.Components.OfType<AudioManager>().Single();
+            return game.Components.OfType<AudioManager>().Last();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
@@ -27,6 +28,8 @@ namespace RobotRiot.Tests
         {
             Texture2D tiles = Textures.getTexture(@"Data\Art\Tiles_Green.png");
             SpriteSheet theme = new SpriteSheet(@"Data\Art\ThemeGreen.png", @"Data\Art\ThemeGreen.dat");
+            // Its finalizer would release the shared texture off the game's thread (SpriteSheet.cs:34-37).
+            GC.SuppressFinalize(theme);
             DataRegistry.ActiveCheckPoint = null;
             return TileMap.LoadMap(level, "xmap", tiles, theme);
         }

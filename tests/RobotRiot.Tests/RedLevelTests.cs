@@ -1,0 +1,184 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+using NorriNex;
+using RobotRiot.Tile_Engine;
+using Xunit;
+
+namespace RobotRiot.Tests
+{
+    /// <summary>
+    /// Loads the red ship's levels from Game1's own RedLevels list the way InitLevel does for
+    /// ship 2 (Game1.cs:669, 676, 722-729): Tiles_Red.png as the tileset, ThemeRed as the sheet.
+    /// </summary>
+    [Collection("Game")]
+    public class RedLevelTests
+    {
+        private readonly GameFixture fixture;
+
+        public RedLevelTests(GameFixture fixture)
+        {
+            this.fixture = fixture;
+        }
+
+        private List<string> Levels
+        {
+            get { return (List<string>)GameFixture.Field("RedLevels").GetValue(fixture.Game); }
+        }
+
+        private static TileMap Load(string level)
+        {
+            Texture2D tiles = Textures.getTexture(@"Data\Art\Tiles_Red.png");
+            SpriteSheet theme = new SpriteSheet(@"Data\Art\ThemeRed.png", @"Data\Art\ThemeRed.dat");
+            // Its finalizer would release the shared texture off the game's thread (SpriteSheet.cs:34-37).
+            GC.SuppressFinalize(theme);
+            DataRegistry.ActiveCheckPoint = null;
+            TileMap map = TileMap.LoadMap(level, "xmap", tiles, theme);
+            DataRegistry.CurrentTileMap = map;
+            return map;
+        }
+
+        // The top of the first layer-0 cell with walkability below the point, in world pixels.
+        private static int SurfaceBelow(TileMap map, Vector2 point)
+        {
+            int column = (int)point.X >> 5;
+            for (int row = (int)point.Y >> 5; row < map.mapHeight; row++)
+            {
+                if (map.mapLayers[0].map[column, row].walkable != 0)
+                {
+                    return row * 32;
+                }
+            }
+            return -1;
+        }
+
+        // As the game loop: update, then draw, where the gate's state machine runs
+        // (TriggeredGate.cs:173-221).
+        private static void RunFrames(Creature creature, Sprite player, int frames)
+        {
+            Camera cam = new Camera(10);
+            for (int i = 0; i < frames; i++)
+            {
+                creature.UpdateCreature(player);
+                Textures.begin();
+                creature.Draw(cam);
+                Textures.end();
+            }
+        }
+
+        [Fact]
+        public void EachRedLevelLoadsWithItsStartCheckPointAndAPowerCore()
+        {
+            Assert.NotNull(fixture.Device);
+            Assert.Equal(5, Levels.Count);
+            foreach (string level in Levels)
+            {
+                TileMap map = Load(level);
+
+                Assert.Equal(32, map.tileSize);
+                Assert.True(map.mapWidth >= 15 && map.mapHeight >= 10, level);
+                // Only a start checkpoint (id 15) registers itself while loading (CheckPoint.cs:65-71).
+                CheckPoint start = DataRegistry.ActiveCheckPoint;
+                Assert.NotNull(start);
+                Assert.Contains(start, map.Creatures);
+                Assert.True(SurfaceBelow(map, start.Position) > 0, level + ": no ground under the start");
+                Assert.Single(map.Creatures.OfType<PowerCore>());
+            }
+        }
+
+        [Fact]
+        public void ShootingTheSwitchPansToItsGateAndOpensIt()
+        {
+            Assert.NotNull(fixture.Device);
+            TileMap map = Load(Levels[1]);
+            RedSwitch redSwitch = map.Creatures.OfType<RedSwitch>().Single();
+            TriggeredGate gate = map.Creatures.OfType<TriggeredGate>().Single();
+            Sprite player = new Sprite(null, new Vector2(100, 551), Vector2.Zero, 0);
+
+            // An event gate starts powering up and then blocks the way.
+            DataRegistry.EventScrollDone = false;
+            DataRegistry.DoEventScroll = false;
+            RunFrames(gate, player, 20);
+            Assert.False(gate.IsOff);
+
+            DataRegistry.DoEventScroll = false;
+            DRRectangle shot = new DRRectangle(redSwitch.Position.X - 20, redSwitch.Position.Y + 3, 7, 3);
+            Assert.True(redSwitch.HandlePlayerAttackCollision(shot, true, 14, 1));
+            // The event is raised only when "redexplode" ends (RedSwitch.cs:44-73).
+            for (int frame = 0; frame < 300 && !DataRegistry.DoEventScroll; frame++)
+            {
+                redSwitch.UpdateCreature(player);
+            }
+            Assert.True(DataRegistry.DoEventScroll);
+            CameraEventDestination destination = map.Creatures.OfType<CameraEventDestination>().Single();
+            Assert.Equal(new Point((int)destination.Position.X, (int)destination.Position.Y), DataRegistry.EventDestination);
+            Assert.True(gate.myRect.X - 32 < destination.Position.X && destination.Position.X < gate.myRect.X + 32);
+
+            // Until the pan arrives the event reads as unset, and the gate holds.
+            RunFrames(gate, player, 20);
+            Assert.False(gate.IsOff);
+
+            // The pan marks itself done (Game1.6.cs:639-640); the gate then powers down.
+            DataRegistry.EventScrollDone = true;
+            DataRegistry.DoEventScroll = false;
+            RunFrames(gate, player, 20);
+            Assert.True(gate.IsOff);
+            DataRegistry.EventScrollDone = false;
+        }
+
+        [Fact]
+        public void EachBossWaitsUntilTheFloorWalkReachesItsCameraLockerAndFightsOnTheLockedScreen()
+        {
+            Assert.NotNull(fixture.Device);
+            int bosses = 0;
+            foreach (string level in Levels)
+            {
+                TileMap map = Load(level);
+                Creature boss = map.Creatures.SingleOrDefault(c => c is RedBoss1 || c is RedBoss2 || c is RedBoss3);
+                if (boss == null)
+                {
+                    continue;
+                }
+                bosses++;
+                FieldInfo state = boss.GetType().GetField("MyState", BindingFlags.NonPublic | BindingFlags.Instance);
+                DataRegistry.CameraLock = false;
+                DataRegistry.CameraLockPoint = Point.Zero;
+                CheckPoint start = DataRegistry.ActiveCheckPoint;
+                float botY = SurfaceBelow(map, start.Position) - 25;
+                Sprite player = new Sprite(null, new Vector2(start.Position.X, botY), Vector2.Zero, 0);
+
+                // Walk the bot right along the floor (box: Game1.cs:218-228) until a locker fires.
+                while (!DataRegistry.CameraLock && player.Position.X < map.mapWidth * 32)
+                {
+                    boss.UpdateCreature(player);
+                    Assert.Equal(0, (int)state.GetValue(boss));
+                    player.Position.X += 4;
+                    DRRectangle bot = new DRRectangle(player.Position.X - 11, player.Position.Y - 15, 22, 25);
+                    foreach (CameraLocker locker in map.Creatures.OfType<CameraLocker>())
+                    {
+                        locker.HandlePlayerCollision(bot);
+                    }
+                }
+
+                Assert.True(DataRegistry.CameraLock, level);
+                int lockX = DataRegistry.CameraLockPoint.X;
+                Assert.True(lockX <= map.mapWidth * 32 - 480, level);
+                Assert.True(player.Position.X > lockX + 18 && player.Position.X < boss.Position.X, level);
+                // RedBoss3 ignores its record's X (RedBoss3.cs:211): its arena is fixed at 3838-4237.
+                // RedBoss1 patrols 210 px left of its spawn, RedBoss2 210 px either side.
+                float left = boss is RedBoss3 ? 3838 : boss.Position.X - 210;
+                float right = boss is RedBoss3 ? 4237 : boss is RedBoss1 ? boss.Position.X : boss.Position.X + 210;
+                Assert.True(left - 25 >= lockX && right + 25 <= lockX + 480, level);
+
+                boss.UpdateCreature(player);
+                Assert.Equal(1, (int)state.GetValue(boss));
+                DataRegistry.CameraLock = false;
+                DataRegistry.CameraLockPoint = Point.Zero;
+            }
+            Assert.Equal(3, bosses);
+        }
+    }
+}
