@@ -1,7 +1,5 @@
-using System;
 using System.Linq;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using NorriNex;
 using RobotRiot.Tile_Engine;
 using Xunit;
@@ -9,8 +7,7 @@ using Xunit;
 namespace RobotRiot.Tests
 {
     /// <summary>
-    /// Loads the green ship's shipped levels the way InitLevel does for ship 0
-    /// (Game1.cs:597, 607, 722-723): Tiles_Green.png as the tileset and ThemeGreen as the sheet.
+    /// The power core, on the green ship's shipped levels.
     /// </summary>
     [Collection("Game")]
     public class GreenLevelTests
@@ -26,45 +23,7 @@ namespace RobotRiot.Tests
 
         private static TileMap Load(string level)
         {
-            Texture2D tiles = Textures.getTexture(@"Data\Art\Tiles_Green.png");
-            SpriteSheet theme = new SpriteSheet(@"Data\Art\ThemeGreen.png", @"Data\Art\ThemeGreen.dat");
-            // Its finalizer would release the shared texture off the game's thread (SpriteSheet.cs:34-37).
-            GC.SuppressFinalize(theme);
-            DataRegistry.ActiveCheckPoint = null;
-            return TileMap.LoadMap(level, "xmap", tiles, theme);
-        }
-
-        // The top of the first layer-0 cell with walkability below the point, in world pixels.
-        private static int SurfaceBelow(TileMap map, Vector2 point)
-        {
-            int column = (int)point.X >> 5;
-            for (int row = (int)point.Y >> 5; row < map.mapHeight; row++)
-            {
-                if (map.mapLayers[0].map[column, row].walkable != 0)
-                {
-                    return row * 32;
-                }
-            }
-            return -1;
-        }
-
-        [Fact]
-        public void EachGreenLevelLoadsWithItsStartCheckPointAndAPowerCore()
-        {
-            Assert.NotNull(fixture.Device);
-            foreach (string level in Levels)
-            {
-                TileMap map = Load(level);
-
-                Assert.Equal(32, map.tileSize);
-                Assert.True(map.mapWidth >= 15 && map.mapHeight >= 10, level);
-                // Only a start checkpoint (id 15) registers itself while loading (CheckPoint.cs:65-71).
-                CheckPoint start = DataRegistry.ActiveCheckPoint;
-                Assert.NotNull(start);
-                Assert.Contains(start, map.Creatures);
-                Assert.True(SurfaceBelow(map, start.Position) > 0, level + ": no ground under the start");
-                Assert.Single(map.Creatures.OfType<PowerCore>());
-            }
+            return ShippedLevels.Load(level, "Tiles_Green", "ThemeGreen");
         }
 
         [Fact]
@@ -78,7 +37,7 @@ namespace RobotRiot.Tests
                 // A bot standing on the floor left of the core has Y = surface - 25 and fires
                 // from Y + 4 (Game1.3.cs:969-976, Game1.5.cs:164).
                 // The 7x3 shot is tested where it has just entered the core's 64-px-wide box.
-                int shotY = SurfaceBelow(map, new Vector2(core.Position.X - 64, core.Position.Y)) - 21;
+                int shotY = ShippedLevels.SurfaceBelow(map, new Vector2(core.Position.X - 64, core.Position.Y)) - 21;
                 DRRectangle shot = new DRRectangle((int)core.Position.X - 30, shotY, 7, 3);
                 DataRegistry.PowerCoreDestroyed = false;
 

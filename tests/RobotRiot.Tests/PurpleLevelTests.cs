@@ -1,8 +1,6 @@
-using System;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using NorriNex;
 using RobotRiot.Tile_Engine;
 using Xunit;
@@ -10,18 +8,12 @@ using Xunit;
 namespace RobotRiot.Tests
 {
     /// <summary>
-    /// Loads the purple ship's shipped levels the way InitLevel does for ship 1
-    /// (Game1.cs:635, 642, 722-723): Tiles_purple.png as the tileset and ThemePurple as the sheet,
-    /// then plays the rules the boss fight of purplelevel5 rests on.
+    /// The rules the boss fight of purplelevel5 rests on.
     /// </summary>
     [Collection("Game")]
     public class PurpleLevelTests
     {
-        private static readonly string[] Levels =
-        {
-            @"Data\Levels\purplelevel1", @"Data\Levels\purplelevel2", @"Data\Levels\purplelevel3",
-            @"Data\Levels\purplelevel4", @"Data\Levels\purplelevel5"
-        };
+        private const string BossLevel = @"Data\Levels\purplelevel5";
 
         private readonly GameFixture fixture;
 
@@ -30,54 +22,16 @@ namespace RobotRiot.Tests
             this.fixture = fixture;
         }
 
-        // GreenLevelTests keeps its loader private, so the purple one mirrors it.
         private static TileMap Load(string level)
         {
-            Texture2D tiles = Textures.getTexture(@"Data\Art\Tiles_purple.png");
-            SpriteSheet theme = new SpriteSheet(@"Data\Art\ThemePurple.png", @"Data\Art\ThemePurple.dat");
-            // Its finalizer would release the shared texture off the game's thread (SpriteSheet.cs:34-37).
-            GC.SuppressFinalize(theme);
-            DataRegistry.ActiveCheckPoint = null;
-            return TileMap.LoadMap(level, "xmap", tiles, theme);
-        }
-
-        private static bool IsGround(TileMap map, Vector2 point)
-        {
-            for (int row = (int)point.Y >> 5; row < map.mapHeight; row++)
-            {
-                if (map.mapLayers[0].map[(int)point.X >> 5, row].walkable != 0)
-                {
-                    return true;
-                }
-            }
-            return false;
-        }
-
-        [Fact]
-        public void EachPurpleLevelLoadsWithItsStartCheckPointAndAPowerCore()
-        {
-            Assert.NotNull(fixture.Device);
-            foreach (string level in Levels)
-            {
-                TileMap map = Load(level);
-
-                Assert.Equal(32, map.tileSize);
-                Assert.True(map.mapWidth >= 60 && map.mapWidth <= 120 && map.mapHeight >= 10, level);
-                // Only a start checkpoint (id 15) registers itself while loading (CheckPoint.cs:65-71).
-                CheckPoint start = DataRegistry.ActiveCheckPoint;
-                Assert.NotNull(start);
-                Assert.Contains(start, map.Creatures);
-                Assert.True(IsGround(map, start.Position), level + ": no ground under the start");
-                PowerCore core = Assert.Single(map.Creatures.OfType<PowerCore>());
-                Assert.True(IsGround(map, core.Position), level + ": no floor below the core");
-            }
+            return ShippedLevels.Load(level, "Tiles_purple", "ThemePurple");
         }
 
         [Fact]
         public void TheCameraLockerWakesTheBossWhoseDeathFiresEvent100FreesTheCameraAndOpensTheGate()
         {
             Assert.NotNull(fixture.Device);
-            TileMap map = Load(Levels[4]);
+            TileMap map = Load(BossLevel);
             DataRegistry.CurrentTileMap = map;
             DataRegistry.CameraLock = false;
             DataRegistry.EventScrollDone = false;

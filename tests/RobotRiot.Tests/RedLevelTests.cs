@@ -1,9 +1,7 @@
-using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using Microsoft.Xna.Framework;
-using Microsoft.Xna.Framework.Graphics;
 using NorriNex;
 using RobotRiot.Tile_Engine;
 using Xunit;
@@ -11,8 +9,8 @@ using Xunit;
 namespace RobotRiot.Tests
 {
     /// <summary>
-    /// Loads the red ship's levels from Game1's own RedLevels list the way InitLevel does for
-    /// ship 2 (Game1.cs:669, 676, 722-729): Tiles_Red.png as the tileset, ThemeRed as the sheet.
+    /// The rules the red ship's switch, gate and bosses rest on, on its levels from Game1's own
+    /// RedLevels list.
     /// </summary>
     [Collection("Game")]
     public class RedLevelTests
@@ -31,28 +29,7 @@ namespace RobotRiot.Tests
 
         private static TileMap Load(string level)
         {
-            Texture2D tiles = Textures.getTexture(@"Data\Art\Tiles_Red.png");
-            SpriteSheet theme = new SpriteSheet(@"Data\Art\ThemeRed.png", @"Data\Art\ThemeRed.dat");
-            // Its finalizer would release the shared texture off the game's thread (SpriteSheet.cs:34-37).
-            GC.SuppressFinalize(theme);
-            DataRegistry.ActiveCheckPoint = null;
-            TileMap map = TileMap.LoadMap(level, "xmap", tiles, theme);
-            DataRegistry.CurrentTileMap = map;
-            return map;
-        }
-
-        // The top of the first layer-0 cell with walkability below the point, in world pixels.
-        private static int SurfaceBelow(TileMap map, Vector2 point)
-        {
-            int column = (int)point.X >> 5;
-            for (int row = (int)point.Y >> 5; row < map.mapHeight; row++)
-            {
-                if (map.mapLayers[0].map[column, row].walkable != 0)
-                {
-                    return row * 32;
-                }
-            }
-            return -1;
+            return ShippedLevels.Load(level, "Tiles_Red", "ThemeRed");
         }
 
         // As the game loop: update, then draw, where the gate's state machine runs
@@ -66,26 +43,6 @@ namespace RobotRiot.Tests
                 Textures.begin();
                 creature.Draw(cam);
                 Textures.end();
-            }
-        }
-
-        [Fact]
-        public void EachRedLevelLoadsWithItsStartCheckPointAndAPowerCore()
-        {
-            Assert.NotNull(fixture.Device);
-            Assert.Equal(5, Levels.Count);
-            foreach (string level in Levels)
-            {
-                TileMap map = Load(level);
-
-                Assert.Equal(32, map.tileSize);
-                Assert.True(map.mapWidth >= 15 && map.mapHeight >= 10, level);
-                // Only a start checkpoint (id 15) registers itself while loading (CheckPoint.cs:65-71).
-                CheckPoint start = DataRegistry.ActiveCheckPoint;
-                Assert.NotNull(start);
-                Assert.Contains(start, map.Creatures);
-                Assert.True(SurfaceBelow(map, start.Position) > 0, level + ": no ground under the start");
-                Assert.Single(map.Creatures.OfType<PowerCore>());
             }
         }
 
@@ -147,7 +104,7 @@ namespace RobotRiot.Tests
                 DataRegistry.CameraLock = false;
                 DataRegistry.CameraLockPoint = Point.Zero;
                 CheckPoint start = DataRegistry.ActiveCheckPoint;
-                float botY = SurfaceBelow(map, start.Position) - 25;
+                float botY = ShippedLevels.SurfaceBelow(map, start.Position) - 25;
                 Sprite player = new Sprite(null, new Vector2(start.Position.X, botY), Vector2.Zero, 0);
 
                 // Walk the bot right along the floor (box: Game1.cs:218-228) until a locker fires.
