@@ -37,16 +37,8 @@ namespace RobotRiot
         /// </summary>
         public bool IsNewButtonPress(Buttons button, PlayerIndex? controllingPlayer, out PlayerIndex playerIndex)
         {
-            for (int i = 0; i < MaxInputs; i++)
-            {
-                if ((controllingPlayer == null || controllingPlayer == (PlayerIndex)i)
-                    && CurrentGamePadStates[i].IsButtonDown(button) && LastGamePadStates[i].IsButtonUp(button))
-                {
-                    playerIndex = (PlayerIndex)i;
-                    return true;
-                }
-            }
-            playerIndex = controllingPlayer ?? PlayerIndex.One;
+            if (IsNewPadPress(button, controllingPlayer, false, out playerIndex))
+                return true;
             if (button == Buttons.A)
                 return IsNewKeyPress(Keys.Z) || IsNewKeyPress(Keys.Enter);
             if (button == Buttons.X)
@@ -83,7 +75,8 @@ namespace RobotRiot
         /// </summary>
         public bool IsPauseGame(PlayerIndex? controllingPlayer)
         {
-            return IsNewPadPress(Buttons.Start, controllingPlayer, false) || IsNewPadPress(Buttons.Back, controllingPlayer, false)
+            PlayerIndex playerIndex;
+            return IsNewPadPress(Buttons.Start, controllingPlayer, false, out playerIndex) || IsNewPadPress(Buttons.Back, controllingPlayer, false, out playerIndex)
                 || IsNewKeyPress(Keys.Escape);
         }
 
@@ -93,18 +86,25 @@ namespace RobotRiot
         /// </summary>
         private bool IsMenuMove(PlayerIndex? controllingPlayer, bool whileHeld, Buttons dpad, Buttons stick, Keys key)
         {
-            return IsNewPadPress(dpad, controllingPlayer, whileHeld) || IsNewPadPress(stick, controllingPlayer, whileHeld)
+            PlayerIndex playerIndex;
+            return IsNewPadPress(dpad, controllingPlayer, whileHeld, out playerIndex) || IsNewPadPress(stick, controllingPlayer, whileHeld, out playerIndex)
                 || (CurrentKeyboardState.IsKeyDown(key) && (whileHeld || LastKeyboardState.IsKeyUp(key)));
         }
 
-        private bool IsNewPadPress(Buttons button, PlayerIndex? controllingPlayer, bool whileHeld)
+        /// <summary>
+        /// True when the button went down this frame (or is down, when whileHeld) on the
+        /// controlling pad, or on any pad when it is null; playerIndex says which pad.
+        /// </summary>
+        private bool IsNewPadPress(Buttons button, PlayerIndex? controllingPlayer, bool whileHeld, out PlayerIndex playerIndex)
         {
             for (int i = 0; i < MaxInputs; i++)
             {
-                if ((controllingPlayer == null || controllingPlayer == (PlayerIndex)i)
+                playerIndex = (PlayerIndex)i;
+                if ((controllingPlayer == null || controllingPlayer == playerIndex)
                     && CurrentGamePadStates[i].IsButtonDown(button) && (whileHeld || LastGamePadStates[i].IsButtonUp(button)))
                     return true;
             }
+            playerIndex = controllingPlayer ?? PlayerIndex.One;
             return false;
         }
 

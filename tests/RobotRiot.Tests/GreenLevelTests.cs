@@ -21,18 +21,13 @@ namespace RobotRiot.Tests
             this.fixture = fixture;
         }
 
-        private static TileMap Load(string level)
-        {
-            return ShippedLevels.Load(level, "Tiles_Green", "ThemeGreen");
-        }
-
         [Fact]
         public void ThePowerCoreDiesOnTheFifthShotFiredFromTheFloorBeforeIt()
         {
             Assert.NotNull(fixture.Device);
             foreach (string level in Levels)
             {
-                TileMap map = Load(level);
+                TileMap map = ShippedLevels.Load(level, "Tiles_Green", "ThemeGreen");
                 PowerCore core = map.Creatures.OfType<PowerCore>().Single();
                 // A bot standing on the floor left of the core has Y = surface - 25 and fires
                 // from Y + 4 (Game1.3.cs:969-976, Game1.5.cs:164).

@@ -22,16 +22,11 @@ namespace RobotRiot.Tests
             this.fixture = fixture;
         }
 
-        private static TileMap Load(string level)
-        {
-            return ShippedLevels.Load(level, "Tiles_purple", "ThemePurple");
-        }
-
         [Fact]
         public void TheCameraLockerWakesTheBossWhoseDeathFiresEvent100FreesTheCameraAndOpensTheGate()
         {
             Assert.NotNull(fixture.Device);
-            TileMap map = Load(BossLevel);
+            TileMap map = ShippedLevels.Load(BossLevel, "Tiles_purple", "ThemePurple");
             DataRegistry.CurrentTileMap = map;
             DataRegistry.CameraLock = false;
             DataRegistry.EventScrollDone = false;
