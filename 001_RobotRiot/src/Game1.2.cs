@@ -188,7 +188,7 @@ namespace RobotRiot {
                     {
                         // Resuming shifts startTime forward by the paused span so level timing
                         // ignores time spent in the menu.
-                        elapsedpauseTime = (uint)time.TotalGameTime.Milliseconds - pauseTime;
+                        elapsedpauseTime = (uint)time.TotalGameTime.TotalMilliseconds - pauseTime;
                         startTime += elapsedpauseTime;
                     }
                     else if (PauseMenuSelection == 1)

@@ -962,8 +962,9 @@ namespace RobotRiot
         }
 
         /// <summary>
-        /// Level time is the total game time in milliseconds, minus the level's start and the time
-        /// spent paused. It is frozen while the level is starting or ending.
+        /// Level time is the total game time in milliseconds, minus the level's start, which each
+        /// resume moves on by the time spent paused. It is frozen while the level is starting or
+        /// ending.
         /// </summary>
         private void UpdateTimer()
         {
@@ -974,8 +975,6 @@ namespace RobotRiot
                 // This is unsigned arithmetic, so a start time later than the current time would
                 // wrap around instead of going negative.
                 elapsedTime = ((uint)(time.TotalGameTime.TotalMilliseconds)) - startTime;
-
-                elapsedTime = elapsedTime - elapsedpauseTime;
             }
             else
             {
