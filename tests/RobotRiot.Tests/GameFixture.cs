@@ -116,8 +116,7 @@ namespace RobotRiot.Tests
         }
 
         /// <summary>
-        /// Title to play: ship select, Escape to the ship's page, Z to its level select, Z to its
-        /// current level, until the bot has come out of the start checkpoint.
+        /// Title to play: ship select, Escape to the ship's page, then its current level.
         /// </summary>
         public void Launch(int page)
         {
@@ -126,6 +125,15 @@ namespace RobotRiot.Tests
             {
                 Press(Keys.Escape);
             }
+            LaunchCurrentLevel();
+        }
+
+        /// <summary>
+        /// Ship select to play: Z to the ship's level select, Z to its current level, until the
+        /// bot has come out of the start checkpoint.
+        /// </summary>
+        public void LaunchCurrentLevel()
+        {
             Press(Keys.Z);
             Assert.True(Reach(LevelSelect, 200));
             Press(Keys.Z);

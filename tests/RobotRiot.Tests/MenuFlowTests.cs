@@ -76,10 +76,7 @@ namespace RobotRiot.Tests
             Assert.Equal(1, DataRegistry.SelectedShip);
             fixture.Press(Keys.Escape);
             Assert.True(fixture.Reach(GameFixture.ShipSelect, 200));
-            fixture.Press(Keys.Z);
-            Assert.True(fixture.Reach(GameFixture.LevelSelect, 200));
-            fixture.Press(Keys.Z);
-            Assert.True(fixture.Reach(GameFixture.MainGame, 200));
+            fixture.LaunchCurrentLevel();
             Assert.Equal(2, DataRegistry.WasOnPurpleLevel);
 
             fixture.QuitToTitle();

@@ -180,10 +180,8 @@ namespace RobotRiot.Tests
             Assert.True(fixture.Reach(GameFixture.ShipSelect, 300));
             Assert.Equal(1, DataRegistry.CurrentGreyLevel);
 
-            fixture.Press(Keys.Z);
-            Assert.True(fixture.Reach(GameFixture.LevelSelect, 200));
-            fixture.Press(Keys.Z);
-            Assert.True(fixture.Until(() => DataRegistry.WasOnGreyLevel == 1 && Respawned(), 300));
+            fixture.LaunchCurrentLevel();
+            Assert.Equal(1, DataRegistry.WasOnGreyLevel);
             DestroyTheCore();
             fixture.Press(Keys.Z);
             Assert.True(fixture.Reach(CaptureGreen, 300));
