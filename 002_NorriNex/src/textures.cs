@@ -29,8 +29,8 @@ namespace NorriNex {
 		}
 		
 		/// <summary>
-		/// The 2000 vertices allow 500 quads at 4 vertices each. The 4000 indices would allow 666
-		/// quads at 6 each, so the vertex array fills first.
+		/// The 2000 vertices allow 500 quads at 4 vertices each, and the 4000 indices 666 quads at 6
+		/// each; draw doubles both when the vertex array is full.
 		/// </summary>
 		class VertexInfo {
 			public DRVertex[] vertex;
@@ -192,7 +192,8 @@ namespace NorriNex {
 		}
 		
 		/// <summary>
-		/// Draws immediately through SpriteBatch with opaque blending, outside the queued quads.
+		/// Draws immediately through SpriteBatch with opaque blending, outside the queued quads,
+		/// then gives the queued quads back their blend and depth states.
 		/// </summary>
 		public static void DrawRenderTarget(Texture2D texture, DRRectangle destination) {
 			
@@ -200,6 +201,8 @@ namespace NorriNex {
 			batch.Draw(texture, new Rectangle((int)destination.X, (int)destination.Y,
 			                                  (int)destination.Width, (int)destination.Height), Color.White);
 			batch.End();
+			DRCore.GetDevice().DepthStencilState = DepthStencilState.Default;
+			DRCore.GetDevice().BlendState = BlendState.NonPremultiplied;
 		}
 		
 		public static void begin() {
@@ -343,6 +346,11 @@ namespace NorriNex {
 				RenderQueue.Order[ RenderQueue.CurrentSize ] = glid;
 				RenderQueue.CurrentSize++;
 			}
+			// A full bucket grows, so any number of quads of one texture fits between begin and end.
+			if (VertexMap2[index]._vertexCount + 4 > VertexMap2[index].vertex.Length) {
+				Array.Resize(ref VertexMap2[index].vertex, VertexMap2[index].vertex.Length * 2);
+				Array.Resize(ref VertexMap2[index].indices, VertexMap2[index].indices.Length * 2);
+			}
 
 			float[] uv = new float[2];
 			float[] uv2 = new float[2];
@@ -398,27 +406,30 @@ namespace NorriNex {
 			
 			// rotation & scale is probably expencive, specialcase it.
 			if (rotation != 0 || scale != 1) {
-				// TL TR BR BL
-				float cx = destination.X + transform.X ;
-				float cy = destination.Y + transform.Y ;
-				float i_width = destination.Width / 2 * scale;
+				// TL TR BR BL, turned and scaled about the destination's centre; i_width is half
+				// its diagonal.
+				float cx = destination.X + transform.X + destination.Width / 2;
+				float cy = destination.Y + transform.Y + destination.Height / 2;
+				float i_width = (float)Math.Sqrt(destination.Width * destination.Width + destination.Height * destination.Height) / 2 * scale;
 				float adef;
 				
 				// note atan2(sin, cos) = theta
 				
-				adef = rotation + (float)1 * (float)Math.PI / 4;
+				// With y down, the corner angle points at BR.
+				float corner = (float)Math.Atan2(destination.Height, destination.Width);
+				adef = rotation + corner;
 				x0 = cx + (float) (Math.Cos(adef) * (i_width))  ;
 				y0 = cy + (float) (Math.Sin(adef) * (i_width))  ;
 
-				adef = rotation + (float)3 * (float)Math.PI / 4;
+				adef = rotation + (float)Math.PI - corner;
 				x1 = cx + (float) (Math.Cos(adef) * (i_width)) ;
 				y1 = cy + (float) (Math.Sin(adef) * (i_width)) ;
 
-				adef = rotation + (float)5 * (float)Math.PI / 4;
+				adef = rotation + (float)Math.PI + corner;
 				x2 = cx + (float) (Math.Cos(adef) * (i_width)) ;
 				y2 = cy + (float) (Math.Sin(adef) * (i_width))  ;
 
-				adef = rotation + (float)7 * (float)Math.PI / 4;
+				adef = rotation - corner;
 				x3 = cx + (float) (Math.Cos(adef) * (i_width));
 				y3 = cy + (float) (Math.Sin(adef) * (i_width));
 				
@@ -440,10 +451,10 @@ namespace NorriNex {
 					indices[ VertexMap2[index]._indexCount++ ] = (short)( curIndex+3 );
 				
 				
-				addVertex(index, x1, y1, uv[0], uv[1], color, s);// TL
-				addVertex(index, x0, y0, uv2[0], uv[1], color, s);// TR
-				addVertex(index, x3, y3, uv2[0], uv2[1], color, s);// BR
-				addVertex(index, x2, y2, uv[0], uv2[1], color, s);// BL
+				addVertex(index, x2, y2, uv[0], uv[1], color, s);// TL
+				addVertex(index, x3, y3, uv2[0], uv[1], color, s);// TR
+				addVertex(index, x0, y0, uv2[0], uv2[1], color, s);// BR
+				addVertex(index, x1, y1, uv[0], uv2[1], color, s);// BL
 				return;
 			}
 

@@ -37,8 +37,8 @@ namespace RobotRiot.Tests
             Assert.True(close, $"pixel ({x},{y}): expected {expected}, got {actual}");
         }
 
-        [Fact]
-        public void TexturedSolidAndFadeQuadsLandOnTheRightPixels()
+        // The 8x8 test texture, loaded as the game loads its art.
+        private Texture2D Grid()
         {
             GraphicsDevice device = fixture.Device;
 
@@ -61,7 +61,32 @@ namespace RobotRiot.Tests
                     source.SaveAsPng(file, 8, 8);
                 }
             }
-            Texture2D texture = Textures.getTexture("TexturesTests\\grid.png");
+            return Textures.getTexture("TexturesTests\\grid.png");
+        }
+
+        // Draws into a fresh 480x320 target as Game1.Draw does and returns its pixels.
+        private Color[] Render(Action<Texture2D> draw)
+        {
+            GraphicsDevice device = fixture.Device;
+            Texture2D texture = Grid();
+            using (RenderTarget2D target = new RenderTarget2D(device, 480, 320))
+            {
+                device.SetRenderTarget(target);
+                Textures.SetViewPort(480, 320);
+                device.Clear(Color.Blue);
+                draw(texture);
+                device.SetRenderTarget(null);
+                Color[] pixels = new Color[480 * 320];
+                target.GetData(pixels);
+                return pixels;
+            }
+        }
+
+        [Fact]
+        public void TexturedSolidAndFadeQuadsLandOnTheRightPixels()
+        {
+            GraphicsDevice device = fixture.Device;
+            Texture2D texture = Grid();
 
             // As Game1.Draw: the 480x320 target, the screen's quads, then a fade in its own batch.
             RenderTarget2D target = new RenderTarget2D(device, 480, 320);
@@ -98,6 +123,65 @@ namespace RobotRiot.Tests
             AssertPixel(background, pixels, 100, 58);
             AssertPixel(new Color(0, 0, 128), pixels, 479, 319);
             target.Dispose();
+        }
+
+        [Fact]
+        public void ATurnedOrScaledQuadStaysOnItsDestination()
+        {
+            DRRectangle source = new DRRectangle(0, 0, 8, 4);
+            Color[] pixels = Render(texture =>
+            {
+                Textures.begin();
+                Textures.draw(texture, new DRRectangle(100, 50, 8, 4), source, Color.White, 0f, 1.0001f, false, false, false);
+                Textures.draw(texture, new DRRectangle(200, 50, 8, 4), source, Color.White, (float)Math.PI, 1f, false, false, false);
+                Textures.end();
+            });
+
+            // Scaled by next to nothing, each texel lands 1:1 and upright on 100..107 x 50..53;
+            // turned half round, texel (x, y) lands on (207 - x, 53 - y).
+            for (int y = 0; y < 4; y++)
+            {
+                for (int x = 0; x < 8; x++)
+                {
+                    AssertPixel(x == 7 ? Color.Blue : Texel(x, y), pixels, 100 + x, 50 + y);
+                    AssertPixel(x == 7 ? Color.Blue : Texel(x, y), pixels, 207 - x, 53 - y);
+                }
+            }
+            AssertPixel(Color.Blue, pixels, 100, 54);
+            AssertPixel(Color.Blue, pixels, 99, 50);
+        }
+
+        [Fact]
+        public void SixHundredQuadsOfOneTextureAllReachTheScreen()
+        {
+            Color[] pixels = Render(texture =>
+            {
+                Textures.begin();
+                for (int i = 0; i < 600; i++)
+                {
+                    Textures.draw(texture, new Point(i % 60 * 8, i / 60 * 8), new DRRectangle(0, 0, 8, 8));
+                }
+                Textures.end();
+            });
+
+            AssertPixel(Texel(1, 1), pixels, 1, 1);
+            AssertPixel(Texel(1, 1), pixels, 59 * 8 + 1, 9 * 8 + 1);
+        }
+
+        [Fact]
+        public void QuadsQueuedAfterTheRenderTargetIsDrawnKeepTheirTransparency()
+        {
+            Color[] pixels = Render(texture =>
+            {
+                // As Game1.Draw ends a frame: the target's picture drawn through the sprite batch.
+                Textures.DrawRenderTarget(texture, new DRRectangle(300, 200, 8, 8));
+                Textures.begin();
+                Textures.draw(texture, new Point(10, 20), new DRRectangle(0, 0, 8, 8));
+                Textures.end();
+            });
+
+            AssertPixel(Texel(0, 0), pixels, 10, 20);
+            AssertPixel(Color.Blue, pixels, 17, 20);
         }
     }
 }
