@@ -219,13 +219,14 @@ namespace NorriNex
 						}
 		
 
-						// The ramp adds its speed every update and stops once alpha passes either
-						// bound. A negative speed fades out.
+						// The ramp adds its speed every update and stops once alpha reaches either
+						// bound, where it is held. A negative speed fades out.
 						if (AlphaRamp)
 						{
 								AlphaValue += AlphaRampSpeed;
 								if (AlphaValue <= AlphaMin) AlphaRamp = false;
 								if (AlphaValue >= AlphaMax) AlphaRamp = false;
+								AlphaValue = MathHelper.Clamp(AlphaValue, AlphaMin, AlphaMax);
 						}
 
 

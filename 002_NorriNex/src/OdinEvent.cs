@@ -58,9 +58,8 @@ namespace NorriNex
                         }
                         else
                         {
-                            // An empty name is rejected on load, even though Serialize writes a
-                            // zero length without complaint.
-                            throw new System.Exception("Frame with no name, aborting!");
+                            // An empty name, as Serialize writes it, loads as empty.
+                            this.name = "";
                         }
                         this.value = br.ReadInt32();
                         this.valuetype = br.ReadInt32();

@@ -90,7 +90,7 @@ namespace NorriNex {
 								name = new string (str);
 						}
 						else 
-								throw new Exception("Frame with no name, aborting!");
+								name = "";
 						duration = br.ReadInt32();
 						int numparts = br.ReadInt32();
 						

@@ -63,7 +63,7 @@ namespace NorriNex {
 								str1 = br.ReadChars (strlen1);
 						}
 						else 
-								throw new Exception("no part label found, aborting!");
+								str1 = new char[0];
 
 						char[] str2 = null;
 						int strlen2 = br.ReadInt32();
