@@ -103,6 +103,10 @@ namespace NorriNex {
 						waveBank.Dispose();
 						waveBank = null;
 					}
+					if (musicBank != null) {
+						musicBank.Dispose();
+						musicBank = null;
+					}
 					if (audioEngine != null) {
 						audioEngine.Dispose();
 						audioEngine = null;
