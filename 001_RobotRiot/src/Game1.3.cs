@@ -584,7 +584,7 @@ namespace RobotRiot
                             {
                                 if (toChange.walkable == Walkability.Kill && !PlayerInvunerable)
                                 {
-                                    velocity.X = Math.Sign(Bot.Position.X - ttx1 + 16) * 2;
+                                    velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
                                     velocity.Y = -4;
                                     IsRebounding = true;
                                     ReboundFrameCount = 0;
@@ -689,7 +689,7 @@ namespace RobotRiot
 
                                     if (toChange.walkable == Walkability.Kill && !IsFlyerLevel && !PlayerInvunerable)
                                     {
-                                        velocity.X = Math.Sign(Bot.Position.X - ttx1 + 16) * 2;
+                                        velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
                                         velocity.Y = -4;
                                         IsRebounding = true;
                                         ReboundFrameCount = 0;
@@ -794,7 +794,7 @@ namespace RobotRiot
                                 {
                                     if (toChange.walkable == Walkability.Kill && !IsFlyerLevel && !PlayerInvunerable)
                                     {
-                                        velocity.X = Math.Sign(Bot.Position.X - ttx1 + 16) * 2;
+                                        velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
                                         velocity.Y = -4;
                                         IsRebounding = true;
                                         ReboundFrameCount = 0;
@@ -900,7 +900,7 @@ namespace RobotRiot
                                 }
                                 if (toChange.walkable == Walkability.Kill && !IsFlyerLevel && !PlayerInvunerable)
                                 {
-                                    velocity.X = Math.Sign(Bot.Position.X - ttx1 + 16) * 2;
+                                    velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
                                     velocity.Y = -4;
                                     IsRebounding = true;
                                     ReboundFrameCount = 0;

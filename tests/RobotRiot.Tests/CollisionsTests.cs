@@ -25,5 +25,14 @@ namespace RobotRiot.Tests
             Assert.False(Collisions.LineRectangleIntersect(new Vector2(20, -10), new Vector2(20, 30), new DRRectangle(0, 0, 10, 10), ref point));
             Assert.Equal(Vector2.Zero, point);
         }
+
+        [Fact]
+        public void ACircleCollidesWithARectangleItsCentreLiesInOrNear()
+        {
+            Assert.True(Collisions.CircleRectangleCollide(new Point(5, 5), 3, new DRRectangle(0, 0, 10, 10)));
+            Assert.True(Collisions.CircleRectangleCollide(new Point(10, 5), 3, new DRRectangle(0, 0, 10, 10)));
+            Assert.True(Collisions.CircleRectangleCollide(new Point(12, 5), 3, new DRRectangle(0, 0, 10, 10)));
+            Assert.False(Collisions.CircleRectangleCollide(new Point(13, 5), 3, new DRRectangle(0, 0, 10, 10)));
+        }
     }
 }

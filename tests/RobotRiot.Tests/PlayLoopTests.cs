@@ -67,6 +67,29 @@ namespace RobotRiot.Tests
         }
 
         [Fact]
+        public void AKillTileOnTheRightThrowsTheBotBackToTheLeft()
+        {
+            fixture.Launch(Green);
+            Sprite bot = fixture.Bot;
+            Assert.True(fixture.Until(() => fixture.Get<bool>("isOnGround"), 60));
+            // The ground tile under the cell just right of the bot, made a kill tile there.
+            TileLayer ground = Map.mapLayers[0];
+            int column = ((int)bot.Position.X + 19) >> 5;
+            int row = (int)bot.Position.Y >> 5;
+            Tile kill = ground.map[column, row + 1];
+            kill.walkable = Walkability.Kill;
+            ground.map[column, row] = kill;
+            float x = bot.Position.X;
+
+            // The bot is thrown back 2 px a frame until friction stops it.
+            Assert.True(fixture.Until(() => fixture.Get<bool>("IsRebounding"), 100));
+            fixture.Frames(5);
+            Assert.True(bot.Position.X < x - 2);
+
+            fixture.QuitToTitle();
+        }
+
+        [Fact]
         public void EscapePausesAndContinueRestartAndMainMenuDoWhatTheySay()
         {
             fixture.Launch(Green);

@@ -36,9 +36,8 @@ namespace RobotRiot.Misc
             pDist.Y = center.Y - py;
 
             int distSquared = (pDist.X * pDist.X) + (pDist.Y * pDist.Y);
-            // A distance of zero is rejected, so a centre lying inside or on the rectangle reports
-            // no collision.
-            if ((distSquared > 0) && (distSquared < (radius * radius)))
+            // A centre lying inside or on the rectangle has a distance of zero and collides.
+            if (distSquared < (radius * radius))
             {
                 return true;
             }
