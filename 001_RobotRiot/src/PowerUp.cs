@@ -17,6 +17,7 @@ namespace RobotRiot
         int Version;
         int DCount;
         float Alpha;
+        Vector2 SpawnPosition;
 
         public PowerUp(SpriteSheet tex, Vector2 position, int version) : base(tex, position, Vector2.Zero, 0)
         {
@@ -24,6 +25,7 @@ namespace RobotRiot
             Alpha = 1.0f;
             // Raises the pickup 6 pixels above its spawn point.
             Position.Y -= 6.0f;
+            SpawnPosition = Position;
 
             // The hit box is 16 by 16 and centred on Position, since the offset is half the size.
             CollisionRect = new DRRectangle(-8, -8, 16, 16);
@@ -111,11 +113,13 @@ namespace RobotRiot
         public override void Reset(bool fresh)
         {
             // A non-fresh reset keeps a collected or faded pickup gone, and keeps its drifted
-            // position.
+            // position; a fresh one puts it back, visible, where it spawned.
             if (fresh)
             {
                 Alive = true;
                 Alpha = 1.0f;
+                PowerUpAnimation.SetAlpha(Alpha);
+                Position = SpawnPosition;
                 DCount = 0;
             }
         }

@@ -24,11 +24,10 @@ namespace RobotRiot
                 return Vector2.Zero;
 
             Vector2 val = new Vector2();
-            // Because this.val is added, not subtracted, each axis falls between val and 3·val
-            // times 10, so the shake is always toward positive X and Y. For example val 0.2 gives
-            // 2 to 6 pixels.
-            val.X = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) + this.val) * 10;
-            val.Y = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) + this.val) * 10;
+            // Each axis falls between -val and val times 10, so the shake is around the centre.
+            // For example val 0.2 gives -2 to 2 pixels.
+            val.X = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) - this.val) * 10;
+            val.Y = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) - this.val) * 10;
             return val;
             
         }

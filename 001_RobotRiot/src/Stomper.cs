@@ -127,9 +127,8 @@ namespace RobotRiot
                         DataRegistry.QuakeMang.SetQuake(0.4f);
                     }
 
-                    // Velocity is not cleared here, so the return trip starts at the downward
-                    // speed less nothing; it keeps growing by Acceleration2 from whatever value
-                    // remains.
+                    // The return trip starts from rest and grows by Acceleration2.
+                    Velocity = 0;
                     DCount = 0;
                 }
             }
@@ -149,6 +148,7 @@ namespace RobotRiot
                 {
                     CrusherLocation.Y = InitialLocation.Y;
                     OnReturnTrip = false;
+                    Velocity = 0;
                     DCount = 0;
                 }
             }
