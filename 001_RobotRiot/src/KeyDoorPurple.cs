@@ -49,6 +49,8 @@ namespace RobotRiot
                 switchCount = 0;
                 switchStage = 0;
                 IsIdle = true;
+                IsOff = false;
+                IsSwitchingOff = false;
             }
         }
 
@@ -163,8 +165,7 @@ namespace RobotRiot
 
         public override bool HandlePlayerCollision(DRRectangle rect)
         {
-            // Once open, the door ignores the player for good, because a fresh Reset does not
-            // clear IsOff.
+            // Once open, the door ignores the player until a fresh Reset closes it.
             if (IsOff)
             {
                 return false;

@@ -127,9 +127,9 @@ namespace RobotRiot
         /// </summary>
         public override void Reset(bool fresh)
         {
-            // Y uses no Math.Abs, so a player above a finished vertical trip always keeps it in
-            // place.
-            if (this.Vertical == true && this.TripComplete == true && (
+            // Only on a non-fresh reset. Y uses no Math.Abs, so a player above a finished
+            // vertical trip always keeps it in place.
+            if (!fresh && this.Vertical == true && this.TripComplete == true && (
                 (Math.Abs( this.lastplayerpos.X - this.Position.X) <= 400.0f || (this.lastplayerpos.Y - this.Position.Y) <= 400.0f)))
             {
                 return;

@@ -117,7 +117,7 @@ namespace RobotRiot
             // non-fresh reset unless the player was more than 400 pixels away sideways and more
             // than 400 below it. This uses the player position from the last update, not the
             // current one.
-            if ((Vertical && TripComplete) && !(Math.Abs(lastplayerpos.X - Position.X) > 400 && lastplayerpos.Y - Position.Y > 400))
+            if (!fresh && (Vertical && TripComplete) && !(Math.Abs(lastplayerpos.X - Position.X) > 400 && lastplayerpos.Y - Position.Y > 400))
                 return;
 
             // One-way and event platforms go back to the start on every reset, fresh or not, so

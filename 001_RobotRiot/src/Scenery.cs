@@ -107,9 +107,9 @@ namespace RobotRiot
                     IdleCount += 1;
                 }
             }
-            // With Delay 0 or less this fires every frame outside a twirl, so the platform twirls
-            // again as soon as cooldown ends.
-            if (IdleCount >= Delay)
+            // Not during cooldown. With Delay 0 or less this fires every frame outside a twirl, so
+            // the platform twirls again as soon as cooldown ends.
+            if (!InCoolDown && IdleCount >= Delay)
             {
                 IdleCount = 0;
                 Twirling = true;
