@@ -89,11 +89,11 @@ namespace RobotRiot
                 if(map.Creatures[i] is Crate)
                 {
                     Crate c = (Crate)map.Creatures[i];
-                    if (c.Alive == false)
+                    if (c.Alive == false || c == this)
                         continue;
 
                     // Only a falling or resting crate is checked, so one moving up is never
-                    // stopped by a crate above it. The crate also tests against itself here.
+                    // stopped by a crate above it.
                     if (velocity.Y > 0f || isOnGround)
                     {
                         // The crate below is treated as its 32x32 body, starting 8 under the top

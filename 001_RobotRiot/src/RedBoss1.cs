@@ -269,9 +269,9 @@ namespace RobotRiot
 
         public override bool HandlePlayerAttackCollision(DRRectangle rect, bool fresh, float velocity, int dmg)
         {
-            // No damage is taken once dying, so the death animation isn't interrupted by
-            // SetTakeHit.
-            if (!Alive || IsDieing)
+            // No damage is taken once dying or through the exit, so the death animation isn't
+            // interrupted by SetTakeHit or replayed.
+            if (!Alive || IsDieing || MyState == 3)
                 return false;
             // The body hitbox is a 30x30 square centred on Position.
             bool Hit = Misc.Collisions.BoundingBoxCheck(rect, new DRRectangle(Position.X + CollisionRect.X, Position.Y + CollisionRect.Y, CollisionRect.Width, CollisionRect.Height));
@@ -303,7 +303,8 @@ namespace RobotRiot
 
         public override int HandleBulletPlayerCollision(DRRectangle rect)
         {
-            if (!Alive)
+            // The blade stops hurting once the death animation starts and through the exit.
+            if (!Alive || IsDieing || MyState == 3)
                 return 0;
             //here's the deal on if the orbs hit the player, there needs to be a delay first, so they don't cause damage on entry
             //it's really a weird sensation if you get destroyed upon entry

@@ -405,8 +405,9 @@ namespace RobotRiot
         public override bool HandlePlayerAttackCollision(DRRectangle rect, bool fresh, float velocity, int dmg)
         {
             // Hits start at 20 and each player attack takes off its damage. Reaching zero or below
-            // starts the die animation, and further attacks are then ignored.
-            if (Alive == false || IsDieing == true)
+            // starts the die animation, and further attacks are then ignored, through the flight
+            // in state 3 too.
+            if (Alive == false || IsDieing == true || MyState == 3)
                 return false;
 
             DRRectangle bossrect = new DRRectangle(Position.X + CollisionRect.X, Position.Y
@@ -880,7 +881,8 @@ namespace RobotRiot
                 }
 
             }
-            if (Turning == false)
+            // Once the hover has picked another pattern, the laser no longer runs this frame.
+            if (Turning == false && DoLaserAttack)
             {
                 // The laser is fired from 135 pixels below the attack centre. The boss sinks 3
                 // pixels a frame until it reaches that height.

@@ -211,10 +211,10 @@ namespace RobotRiot
             Position.X = 4016 + 1;
             Position.Y = Position.Y + 250 + 100 + 5;
 
-            // Builds five unit vectors at 195, 215, 235, 255 and 275 degrees. For example, i = 0
-            // gives (cos 195, sin 195), about (-0.966, -0.259). AttackVectorsRH is never filled,
-            // so both hands read from this list and only indices 0 to 4 exist.
-            for (int i = 0; i < 5; i++)
+            // Builds ten unit vectors at 195, 215, ... 375 degrees, one for each index the ball
+            // events use. For example, i = 0 gives (cos 195, sin 195), about (-0.966, -0.259).
+            // AttackVectorsRH is never filled, so both hands read from this list.
+            for (int i = 0; i < 10; i++)
             {
                 // Angles are in degrees and are converted with ToRadians before Cos and Sin.
                 Vector2 attackvector = new Vector2((float)(float)Math.Cos(MathHelper.ToRadians(195 + (i * 20))), (float)Math.Sin(MathHelper.ToRadians(195 + (i * 20))));
@@ -986,6 +986,7 @@ namespace RobotRiot
             // Reset gives 30 hit points, while the constructor gives 20, so the boss is tougher
             // after a retry than on first meeting.
             Hits = 30;
+            IsDieing = false;
             Position.X = InitialLocation.X;
             Position.Y = InitialLocation.Y;
             MyState = 0;

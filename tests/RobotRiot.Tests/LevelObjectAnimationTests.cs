@@ -54,13 +54,14 @@ namespace RobotRiot.Tests
             List<string> events = new List<string>();
             OdinAnimationSet set = Load("RedBoss", null, events);
 
-            // RedBoss3 holds five attack vectors, so these would index past them (RedBoss3.cs:217-222, 390-428).
-            string[] outOfRange = { "ball6", "ball7", "ball8", "ball9", "ball10", "ball15" };
             foreach (string animation in set.Animations.Keys.ToList())
             {
-                List<string> fired = PlayOnce(set, animation, events);
-                Assert.Empty(fired.Intersect(outOfRange));
+                PlayOnce(set, animation, events);
             }
+
+            // The special fan fires each of RedBoss3's twenty ball events once (RedBoss3.cs:370-449).
+            List<string> fan = PlayOnce(set, "stage3_special", events);
+            Assert.Equal(Enumerable.Range(1, 20).Select(ball => "ball" + ball).OrderBy(ball => ball), fan.Where(e => e.StartsWith("ball")).OrderBy(ball => ball));
 
             // The intro and every combat arrival go on only if the arrival leaves DoingTeleport set
             // (RedBoss3.cs:528-586, 1087-1091): a telestage*appear event, no teleoff and no teleporting.

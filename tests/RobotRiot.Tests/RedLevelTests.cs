@@ -9,8 +9,8 @@ using Xunit;
 namespace RobotRiot.Tests
 {
     /// <summary>
-    /// The rules the red ship's switch, gate and bosses rest on, on its levels from Game1's own
-    /// RedLevels list.
+    /// The rules the red ship's crates, switch, gate and bosses rest on, on its levels from
+    /// Game1's own RedLevels list.
     /// </summary>
     [Collection("Game")]
     public class RedLevelTests
@@ -44,6 +44,40 @@ namespace RobotRiot.Tests
                 creature.Draw(cam);
                 Textures.end();
             }
+        }
+
+        private static T Get<T>(object creature, string field)
+        {
+            return (T)creature.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(creature);
+        }
+
+        // A player shot of 50 damage into the middle of the boss.
+        private static bool Shoot(Creature boss)
+        {
+            return boss.HandlePlayerAttackCollision(new DRRectangle(boss.Position.X - 3, boss.Position.Y, 7, 3), true, 14, 50);
+        }
+
+        // Frames until the condition holds, at most the given number; says whether it held.
+        private static bool RunUntil(Creature creature, Sprite player, System.Func<bool> condition, int maxFrames)
+        {
+            for (int frame = 0; frame < maxFrames && !condition(); frame++)
+            {
+                RunFrames(creature, player, 1);
+            }
+            return condition();
+        }
+
+        [Fact]
+        public void ACrateStaysWhereItStandsOnItsFirstUpdate()
+        {
+            Assert.NotNull(fixture.Device);
+            TileMap map = Load(Levels[0]);
+            RedCrate crate = map.Creatures.OfType<RedCrate>().First();
+            Vector2 start = crate.Position;
+
+            crate.UpdateCreature(null);
+
+            Assert.Equal(start, crate.Position);
         }
 
         [Fact]
@@ -136,6 +170,86 @@ namespace RobotRiot.Tests
                 DataRegistry.CameraLockPoint = Point.Zero;
             }
             Assert.Equal(3, bosses);
+        }
+
+        [Fact]
+        public void TheFirstBossFleesUnhurtAndHarmlessOnceItsTailHasExploded()
+        {
+            Assert.NotNull(fixture.Device);
+            RedBoss1 boss = Load(Levels[2]).Creatures.OfType<RedBoss1>().Single();
+            Sprite player = new Sprite(null, new Vector2(boss.Position.X - 100, boss.Position.Y + 300), Vector2.Zero, 0);
+            DataRegistry.CameraLock = true;
+            Assert.True(RunUntil(boss, player, () => Get<int>(boss, "MyState") == 2, 600));
+            RunFrames(boss, player, 40);
+
+            Assert.True(Shoot(boss));
+            Assert.True(RunUntil(boss, player, () => Get<int>(boss, "MyState") == 3, 600));
+            // Fleeing, it takes no more hits, so its death does not play again.
+            Assert.False(Shoot(boss));
+            Assert.False(Get<bool>(boss, "IsDieing"));
+
+            Assert.True(RunUntil(boss, player, () => !Get<bool>(boss, "TailAlive"), 600));
+            Point blade = Get<Point>(boss, "CollisionSphere");
+            Assert.Equal(0, boss.HandleBulletPlayerCollision(new DRRectangle(blade.X - 11, blade.Y - 12, 22, 25)));
+            Assert.True(RunUntil(boss, player, () => !boss.Alive, 600));
+            Assert.False(DataRegistry.CameraLock);
+        }
+
+        [Fact]
+        public void TheSecondBossRamsAfterItsLaserAndFleesUnhurt()
+        {
+            Assert.NotNull(fixture.Device);
+            RedBoss2 boss = Load(Levels[3]).Creatures.OfType<RedBoss2>().Single();
+            Sprite player = new Sprite(null, new Vector2(boss.Position.X, boss.Position.Y + 500), Vector2.Zero, 0);
+            DataRegistry.CameraLock = true;
+
+            // Its pattern opens with passes and two lasers, then a ram (RedBoss2.cs:100-103): the
+            // ram fires no laser and crosses the arena, 420 px from edge to edge.
+            Assert.True(RunUntil(boss, player, () => Get<bool>(boss, "DoRamAttack"), 3000));
+            List<GenericBullet> lasers = Get<List<GenericBullet>>(boss, "MyBotShots");
+            float start = boss.Position.X;
+            float farthest = 0;
+            for (int frame = 0; frame < 300 && Get<bool>(boss, "DoRamAttack"); frame++)
+            {
+                RunFrames(boss, player, 1);
+                Assert.DoesNotContain(lasers, laser => laser.Alive);
+                farthest = System.Math.Max(farthest, System.Math.Abs(boss.Position.X - start));
+            }
+            Assert.Equal(420f, farthest);
+
+            Assert.True(Shoot(boss));
+            Assert.True(RunUntil(boss, player, () => Get<int>(boss, "MyState") == 3, 600));
+            Assert.False(Shoot(boss));
+            Assert.True(RunUntil(boss, player, () => !boss.Alive, 600));
+            Assert.False(DataRegistry.CameraLock);
+        }
+
+        [Fact]
+        public void TheThirdBossFiresItsWholeFanAndFightsOnAfterAResetWhileDying()
+        {
+            Assert.NotNull(fixture.Device);
+            RedBoss3 boss = Load(Levels[4]).Creatures.OfType<RedBoss3>().Single();
+            Sprite player = new Sprite(null, new Vector2(4000, boss.Position.Y), Vector2.Zero, 0);
+
+            // The special fan's twenty ball events each put an energy ball in flight.
+            OdinAnimationSet animation = Get<OdinAnimationSet>(boss, "BossAnimation");
+            animation.SetAnimation("stage3_special", false);
+            for (int frame = 0; frame < 100 && !animation.IsFinished(); frame++)
+            {
+                animation.Update();
+            }
+            Assert.Equal(20, Get<List<GenericBullet>>(boss, "MyBotShots").Count(shot => shot.Alive && shot.Special));
+
+            DataRegistry.CameraLock = true;
+            Assert.True(RunUntil(boss, player, () => Get<int>(boss, "MyState") == 2, 600));
+            Assert.True(Shoot(boss));
+            Assert.True(Get<bool>(boss, "IsDieing"));
+
+            // The player dies while the boss is dying; the restart brings it back to fight again.
+            boss.Reset(true);
+            Assert.True(RunUntil(boss, player, () => Get<int>(boss, "MyState") == 2, 600));
+            Assert.True(Shoot(boss));
+            DataRegistry.CameraLock = false;
         }
     }
 }
