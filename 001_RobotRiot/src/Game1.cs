@@ -776,7 +776,6 @@ namespace RobotRiot
                         DataRegistry.WasOnGreyLevel = levelindex;
                     }
                 }
-                DoBonusLevel = false;
 
                 // This count of blue diamonds on the map is kept alongside the diamonds collected,
                 // which are reset at the top of this method.
@@ -794,6 +793,7 @@ namespace RobotRiot
                 // level's data is freed during the load rather than in the middle of play.
                 System.GC.Collect();
             }
+            DoBonusLevel = false;
         }
 
         private void ToEndGame()

@@ -1,5 +1,6 @@
 namespace RobotRiot
 {
+#if !(WINDOWS || XBOX)
     internal static class Program
     {
         /// <summary>
@@ -13,4 +14,5 @@ namespace RobotRiot
             }
         }
     }
+#endif
 }
