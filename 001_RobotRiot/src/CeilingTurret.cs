@@ -424,7 +424,10 @@ namespace RobotRiot
                     this.ShutoffCount = 0;
                     this.IsSwitchedOff = true;
                 }
-                this.ShutoffCount++;
+                else
+                {
+                    this.ShutoffCount++;
+                }
             }
 
             if (IsSwitchedOff == true)

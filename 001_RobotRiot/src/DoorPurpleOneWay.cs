@@ -109,6 +109,7 @@ namespace RobotRiot
         public override void Reset(bool fresh)
         {
             this.IsOff = true;
+            this.IsSwitchingOff = false;
 
             if (this.EventTriggered == true)
             {

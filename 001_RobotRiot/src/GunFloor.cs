@@ -302,9 +302,11 @@ namespace RobotRiot
                         MyShots[i].Alive = false;
                     }
 
-                    // Runs even on a bullet just killed by range, so such a bullet can still set
-                    // off a second explosion.
-                    BulletCollisions(MyShots[i]);
+                    // A bullet just killed by range is not tested again.
+                    if (MyShots[i].Alive)
+                    {
+                        BulletCollisions(MyShots[i]);
+                    }
                 }
             }
         }
