@@ -527,12 +527,12 @@ namespace RobotRiot
                 if (WasOnConveyor && ConveyorGoingLeft)
                 {
                     // On a belt, speed against the belt is limited to 1.8 and speed with the belt
-                    // to MaxSpeed. On a right-moving belt, leftward speed may reach 8.
+                    // to MaxSpeed.
                     velocity.X = MathHelper.Clamp(velocity.X, -MaxSpeed, 1.8f);
                 }
                 else if (WasOnConveyor && !ConveyorGoingLeft)
                 {
-                    velocity.X = MathHelper.Clamp(velocity.X, -8f, MaxSpeed);
+                    velocity.X = MathHelper.Clamp(velocity.X, -1.8f, MaxSpeed);
                 }
                 else if (!IsAttacking && !IsFlyerLevel)
                 {

@@ -387,6 +387,8 @@ namespace RobotRiot
 
                                 BeamExplosionAnimation.SetAnimation("Explode", false);
                             }
+                            // A shot stops at the first creature it hits.
+                            break;
                         }
                     }
 

@@ -258,7 +258,7 @@ namespace RobotRiot
                                     if (Math.Abs(bullet.Location.Y - temp) > 25f)
                                     {
                                         ExplosionLocation.X = bullet.Location.X;
-                                        if (IsAttackRight)
+                                        if (bullet.Velocity.X > 0)
                                         {
                                             ExplosionLocation.X += 25;
                                         }

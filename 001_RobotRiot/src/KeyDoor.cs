@@ -129,6 +129,9 @@ namespace RobotRiot
                 GlowGoingDown = true;
                 Alive = true;
                 Glow.Alive = true;
+                IsIdle = true;
+                IsOff = false;
+                IsSwitchingOff = false;
             }
         }
         public override void Draw(Camera cam)

@@ -68,6 +68,7 @@ namespace RobotRiot
                 HasDoneEventToggle = false;
                 BurstCount = 0;
                 SwitchingOff = false;
+                SwitchingOffCount = 0;
                 ShutoffCount = 0;
                 // A fresh reset starts the barrier switched off, so it stays dark for OffDelay
                 // frames before it fires. This matches the state set by the constructor.

@@ -390,9 +390,11 @@ namespace RobotRiot
 
                     }
 
-                    // Runs even on a shot that just expired for range. It is harmless because the
-                    // shot is already marked dead.
-                    BulletCollisions(MyShots[i]);
+                    // A shot that just expired for range is not tested again.
+                    if (MyShots[i].Alive)
+                    {
+                        BulletCollisions(MyShots[i]);
+                    }
                 }
             }
         }

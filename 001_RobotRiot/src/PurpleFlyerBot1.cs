@@ -712,6 +712,7 @@ namespace RobotRiot
                         {
                             GoingRight = false;
                             TurnAround = true;
+                            TurnCount = 0;
                         }
                     }
                     else
@@ -720,6 +721,7 @@ namespace RobotRiot
                         {
                             GoingRight = true;
                             TurnAround = true;
+                            TurnCount = 0;
                         }
                     }
 

@@ -142,6 +142,7 @@ namespace RobotRiot
                 this.Position.Y = this.InitialLocation.Y;
                 this.PlayerIsOn = false;
                 this.Velocity = 0;
+                this.IdleCount = 0;
                 this.TripComplete = false;
                 this.Idle = false;
 
@@ -166,6 +167,7 @@ namespace RobotRiot
                 this.Idle = false;
                 this.PlayerIsOn = false;
                 this.Velocity = 0;
+                this.IdleCount = 0;
                 this.TripComplete = false;
 
                 if (this.TouchActivate ||

@@ -129,6 +129,7 @@ namespace RobotRiot
                 Position.Y = InitialLocation.Y;
                 PlayerIsOn = false;
                 Velocity = 0;
+                IdleCount = 0;
                 TripComplete = false;
                 Idle = false;
                 if (TouchActivate || Vertical || EventActivated)
@@ -158,6 +159,7 @@ namespace RobotRiot
                 Idle = false;
                 PlayerIsOn = false;
                 Velocity = 0;
+                IdleCount = 0;
                 TripComplete = false;
                 if (TouchActivate || Vertical || EventActivated)
                 {
@@ -278,7 +280,7 @@ namespace RobotRiot
             if (Reverse == false)
             {
                 // Delays are counted in update frames. IdleCount only advances once the platform
-                // is past the touch and event gates, and Reset never clears it.
+                // is past the touch and event gates, and Reset clears it.
                 if ((IdleCount >= Delay1) && (OnReturnTrip == false))
                 {
                     Idle = false;

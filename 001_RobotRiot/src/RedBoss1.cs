@@ -354,7 +354,13 @@ namespace RobotRiot
             Delay = false;
             HasFlipped = true;
             DelayCount = 0;
-            EscapeAcceleration = 1;
+            EscapeAcceleration = -1;
+            ExplosionIndex = NumberOfRings - 1;
+            ExplosionDelay = 0;
+            for (int i = 0; i < MyExplosions.Count; i++)
+            {
+                MyExplosions[i].Alive = false;
+            }
             IntroDistanceTraveled = 0;
 
 

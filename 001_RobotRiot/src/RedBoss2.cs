@@ -476,7 +476,7 @@ namespace RobotRiot
             {
                 Point point = new Point(Platforms[i].NextPoint.X, Platforms[i].NextPoint.Y);
                 //for mine
-              if (  Collisions.CircleRectangleCollide(point, 20, rect) == true)
+              if (  Platforms[i].Alive && Collisions.CircleRectangleCollide(point, 20, rect) == true)
               {
                   LastDamagedPlayerCount = 0;
                   // A disc contact assigns 1 rather than adding to the total, so it replaces any
@@ -510,6 +510,8 @@ namespace RobotRiot
             IsDieing = false;
             TailAlive = true;
             ExplosionIndex = 3;
+            ExplosionDelay = 0;
+            EscapeAcceleration = -1;
             PatternIndex = 0;
             Hits = 20;
             Position.X = InitialLocation.X;
@@ -1031,7 +1033,7 @@ namespace RobotRiot
             if (TailAlive == false)
             {
                 // EscapeAcceleration starts at -1, so upward speed runs 0, 1, 2, ... pixels per
-                // frame. It is not reset in Reset.
+                // frame. Reset sets it back.
                 EscapeAcceleration++;
                 Position.Y -= EscapeAcceleration;
 

@@ -36,9 +36,8 @@ namespace RobotRiot
             InitialLocation.X = position.X;
             InitialLocation.Y = position.Y;
             BotAnimation.SetAnimation("Right", true);
-            // Starts at 9 here, while Reset sets 10, so a bot that has been reset takes one more
-            // hit than a new one.
-            Hits = 9;
+            // Starts at 10, as Reset sets it.
+            Hits = 10;
             CollisionRect = new DRRectangle(-21, -20, 42, 40);
         }
 

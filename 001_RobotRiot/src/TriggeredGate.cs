@@ -50,7 +50,7 @@ namespace RobotRiot
             EventTriggered = false;
             TrigDistance = 0;
             GlowGoingDown = false;
-            IsIdle = true;
+            IsIdle = false;
 
             EventID = -1;
 
@@ -125,7 +125,7 @@ namespace RobotRiot
 
 
             Glow.AddAnimation(0, 4, GlowFrames, GlowDelays, true);
-            Glow.Alive = true;
+            Glow.Alive = false;
 
             GlowGoingDown = true;
             Alive = true;
@@ -158,6 +158,7 @@ namespace RobotRiot
 
             IsOff = true;
             IsIdle = false;
+            IsSwitchingOff = false;
 
 
             if (EventTriggered)

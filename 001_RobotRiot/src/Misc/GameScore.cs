@@ -40,7 +40,7 @@ namespace RobotRiot.Misc
             {
                 float mag = targetScore > GetScore() ? 2500 : -2500;
                 float dif = (float)Math.Abs((float)targetScore - GetScore());
-                if(dif < mag)
+                if(dif < Math.Abs(mag))
                 {
                     //close enough
                     score = targetScore;
