@@ -36,7 +36,7 @@ namespace RobotRiot.Tests
 
             fixture.Press(Keys.Enter);
             Assert.True(fixture.Until(() => fixture.State == Intro, 100));
-            // The intro runs 600 frames, then fades to ship select by itself (Game1.8.cs:125-126).
+            // The intro runs 600 frames, then fades to ship select by itself (Game1.MovieDraw.cs:125-126).
             Assert.False(fixture.Until(() => fixture.State != Intro, 590));
             Assert.True(fixture.Reach(GameFixture.ShipSelect, 100));
 

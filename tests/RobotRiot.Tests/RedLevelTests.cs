@@ -112,7 +112,7 @@ namespace RobotRiot.Tests
             RunFrames(gate, player, 20);
             Assert.False(gate.IsOff);
 
-            // The pan marks itself done (Game1.6.cs:639-640); the gate then powers down.
+            // The pan marks itself done (Game1.Update.cs:639-640); the gate then powers down.
             DataRegistry.EventScrollDone = true;
             DataRegistry.DoEventScroll = false;
             RunFrames(gate, player, 20);
