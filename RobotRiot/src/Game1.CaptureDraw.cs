@@ -599,27 +599,27 @@ namespace RobotRiot
             {
                 // Screens are chosen by GameState. Each case draws only its own screen, and any
                 // value not listed draws nothing but the black clear.
-                case 0:
+                case MenuSponsorSplash:
                     SponsorSplashDraw();
                     break;
 
-                case 1:
+                case MenuCompanySplash:
                     CompanySplashDraw();
                     break;
 
-                case 2:
+                case MenuTitleScreen:
                     TitleSplashDraw();
                     break;
 
-                case 7:
+                case MainGame:
                     MainGameDraw();
                     break;
 
-                case 9:
+                case MenuRedLevelSelect:
                     LevelSelectDraw();
                     break;
 
-                case 8:
+                case MenuShipSelect:
                     ShipSelectDraw();
                     break;
 

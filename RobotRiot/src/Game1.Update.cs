@@ -195,13 +195,13 @@ namespace RobotRiot
                     isJumping = true;
                     movement = 1;
                     Dir = Right;
-                    IdleDir = 3;
+                    IdleDir = IdleRight;
                 }
                 if (StartLevel == true)
                 {
                     movement = 0.0f;
                     oldmovement = 0.0f;
-                    IdleDir = 3;
+                    IdleDir = IdleRight;
                     Dir = 3;
                     velocity.X = 0.0f;
                 }
@@ -244,7 +244,7 @@ namespace RobotRiot
                         {
                             // The turn animation plays only when the facing direction actually
                             // flips. Horizontal speed is halved so the turn does not slide far.
-                            if (IdleDir == 3)
+                            if (IdleDir == IdleRight)
                             {
                                 Anims.SetAnimation("turn right to left", false);
                                 IsAttacking = false;
@@ -255,13 +255,13 @@ namespace RobotRiot
                             if (movement == 1)
                                 oldmovement = 1.0f;
                             movement = -1.0f;
-                            IdleDir = 2;
+                            IdleDir = IdleLeft;
                             Dir = Left;
                         }
                         else if ((Keyboard.GetState().IsKeyDown(Keys.Right) || GamePad.GetState(ControllingPlayer).DPad.Right == ButtonState.Pressed
                             || GamePad.GetState(ControllingPlayer).ThumbSticks.Left.X > .5f))
                         {
-                            if (IdleDir == 2)
+                            if (IdleDir == IdleLeft)
                             {
                                 Anims.SetAnimation("turn left to right", false);
                                 IsAttacking = false;
@@ -272,7 +272,7 @@ namespace RobotRiot
                             oldmovement = -1.0f;
                             movement = 1.0f;
                             Dir = Right;
-                            IdleDir = 3;
+                            IdleDir = IdleRight;
                         }
                         else
                         {
@@ -315,7 +315,7 @@ namespace RobotRiot
                             FiredXPosition = (int)Bot.Position.X;
                             FiredYPosition = (int)Bot.Position.Y;
 
-                            if (Dir == 1 || IdleDir == 3)
+                            if (Dir == Right || IdleDir == IdleRight)
                             {
                                 if (DataRegistry.HasBeamCannon == false && DataRegistry.WeaponUpgraded == false)
                                     Anims.SetAnimation("Attack Right", false);
@@ -368,7 +368,7 @@ namespace RobotRiot
                             {
                                 
                                 DidDoAttack = false;
-                                if (Dir == 1 || IdleDir == 3)
+                                if (Dir == Right || IdleDir == IdleRight)
                                     Anims.SetAnimation("fly right", true);
                                 else
                                     Anims.SetAnimation("fly left", true);
@@ -382,7 +382,7 @@ namespace RobotRiot
                         if(Anims.IsFinished() == true)
                         {
 
-                            if (Dir == 1 || IdleDir == 3)
+                            if (Dir == Right || IdleDir == IdleRight)
                                 Anims.SetAnimation("fly right", true);
                             else
                                 Anims.SetAnimation("fly left", true);
@@ -400,7 +400,7 @@ namespace RobotRiot
                     {
                         if (IsFlyerLevel == false)
                         {
-                            if (Dir == 1 || IdleDir == 3)
+                            if (Dir == Right || IdleDir == IdleRight)
                                 Anims.SetAnimation("fly right", true);
                             else
                                 Anims.SetAnimation("fly left", true);
@@ -486,7 +486,7 @@ namespace RobotRiot
                                     PlayerInvunerable = false;
                                     PerfectPlay = false;
                                     DataRegistry.HasShieldUp = false;
-                                    if (Dir == 1 || IdleDir == 3)
+                                    if (Dir == Right || IdleDir == IdleRight)
                                         Anims.SetAnimation("Death Right", false);
                                     else
                                         Anims.SetAnimation("Death Left", false);
@@ -508,7 +508,7 @@ namespace RobotRiot
                         {
                             AudioManager.PlayCue("death");
 
-                            if (Dir == 1 || IdleDir == 3)
+                            if (Dir == Right || IdleDir == IdleRight)
                                 Anims.SetAnimation("Death Right", false);
                             else
                                 Anims.SetAnimation("Death Left", false);
@@ -796,19 +796,19 @@ namespace RobotRiot
             time = gameTime;
             input.Update();
 
-            if (GameState == 0)
+            if (GameState == MenuSponsorSplash)
                 SponsorSplashUpdate();
-            else if (GameState == 1)
+            else if (GameState == MenuCompanySplash)
                 CompanySplashUpdate();
-            if (GameState == 2)
+            if (GameState == MenuTitleScreen)
                 TitleSplashUpdate();
 
 
-            else if (GameState == 7)
+            else if (GameState == MainGame)
                 MainGameUpdate();
-            else if (GameState == 9)
+            else if (GameState == MenuRedLevelSelect)
                 LevelSelectUpdate();
-            else if (GameState == 8)
+            else if (GameState == MenuShipSelect)
                 ShipSelectUpdate();
             else if (GameState == MenuCredits)
                 CreditsUpdate();
