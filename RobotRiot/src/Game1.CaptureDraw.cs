@@ -39,7 +39,7 @@ namespace RobotRiot
                 TopLeftMaxHeight =(int)source.Height;
                 // The panel unrolls downward by 3 px a frame. At frame 31 it is 3 px tall, at
                 // frame 50 it is 60 px, and it stops at the atlas height of "kruppSmall".
-                TopLeftHeight = (int)(-90 + DataRegistry.DeltaCount * 3);
+                TopLeftHeight = -90 + DataRegistry.DeltaCount * 3;
                 if (TopLeftHeight > TopLeftMaxHeight)
                 {
                     TopLeftMaxed = true;
@@ -95,7 +95,7 @@ namespace RobotRiot
                     // The width only grows once the height has reached 83. It is -216 + 3 * frame,
                     // so it passes the 132 px start width at frame 117 and then grows to the full
                     // atlas width.
-                    TopLeftWidth = (int)(-216 + DataRegistry.DeltaCount * 3);
+                    TopLeftWidth = -216 + DataRegistry.DeltaCount * 3;
                     if (TopLeftWidth > source.Width)
                     {
                         TopRightWidthMaxed = true;
@@ -160,7 +160,7 @@ namespace RobotRiot
                     // The height goes back up from 83 at frame 290 (3 * 290 - 787 = 83), which
                     // picks up where the previous phase left the height. It then grows 3 px a
                     // frame to the full atlas height.
-                    TopLeftHeight = (int)(-787 + DataRegistry.DeltaCount * 3);
+                    TopLeftHeight = -787 + DataRegistry.DeltaCount * 3;
                     if (TopLeftHeight >= source.Height)
                     {
                         TopLeftHeight = (int)(source.Height);
@@ -214,8 +214,8 @@ namespace RobotRiot
                     // Difference is at least 1 px long here, so Normalize never works on a zero
                     // vector.
                     direction.Normalize();
-                    SlugShipLocation.X += (float)direction.X;
-                    SlugShipLocation.Y += (float)direction.Y;
+                    SlugShipLocation.X += direction.X;
+                    SlugShipLocation.Y += direction.Y;
                 }
             }
             if (DataRegistry.DeltaCount >= 430 && DataRegistry.DeltaCount < 476)
@@ -342,7 +342,7 @@ namespace RobotRiot
                 DRRectangle source = MenuAtlas.GetSourceRectangle("kruppSmall");
                 TopLeftMaxHeight = (int)source.Height;
                 // The panel unrolls 3 px a frame from frame 31, up to the "kruppSmall" height.
-                TopLeftHeight = (int)(-90 + DataRegistry.DeltaCount * 3);
+                TopLeftHeight = -90 + DataRegistry.DeltaCount * 3;
                 if (TopLeftHeight > TopLeftMaxHeight)
                 {
                     TopLeftMaxed = true;
@@ -389,7 +389,7 @@ namespace RobotRiot
                 }
                 if (TopLeftWidthMaxed)
                 {
-                    TopLeftWidth = (int)(-216 + DataRegistry.DeltaCount * 3);
+                    TopLeftWidth = -216 + DataRegistry.DeltaCount * 3;
                     if (TopLeftWidth > source.Width)
                     {
                         TopRightWidthMaxed = true;
@@ -447,7 +447,7 @@ namespace RobotRiot
                 }
                 if (TopRightWidthMaxed)
                 {
-                    TopLeftHeight = (int)(-787 + DataRegistry.DeltaCount * 3);
+                    TopLeftHeight = -787 + DataRegistry.DeltaCount * 3;
                     if (TopLeftHeight >= source.Height)
                     {
                         TopLeftHeight = (int)(source.Height);
@@ -493,8 +493,8 @@ namespace RobotRiot
                 {
                     Vector2 direction = Difference;
                     direction.Normalize();
-                    SlugShipLocation.X += (float)direction.X;
-                    SlugShipLocation.Y += (float)direction.Y;
+                    SlugShipLocation.X += direction.X;
+                    SlugShipLocation.Y += direction.Y;
                 }
             }
             if (DataRegistry.DeltaCount >= 430 && DataRegistry.DeltaCount < 476)

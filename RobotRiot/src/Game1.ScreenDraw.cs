@@ -574,7 +574,7 @@ namespace RobotRiot
                 // nothing, with no partial credit.
                 if (LevelDiamondCount == DataRegistry.LevelDiamondsCollected)
                 {
-                    diamondScore = (int)(2000);
+                    diamondScore = 2000;
                 }
                 // The menu's current alpha is used as the text alpha, so the numbers fade in and
                 // out together with PassedMenu.
@@ -589,7 +589,7 @@ namespace RobotRiot
                 // (120 - 45) * 10 = 750, and 120 seconds or more gives 0.
                 if (120 - ElapsedTime > 0)
                 {
-                    Time2250 = (int)((120 - ElapsedTime) * 10);
+                    Time2250 = (120 - ElapsedTime) * 10;
                     DataRegistry.font8x.DrawText("" + Time2250.ToString(), new Vector2(417, 129), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
                 }
@@ -608,7 +608,7 @@ namespace RobotRiot
                 int PerfectPlayBonus = 0;
                 if (PerfectPlay == true)
                 {
-                    PerfectPlayBonus = (int)(20000);
+                    PerfectPlayBonus = 20000;
                 }
                 DataRegistry.font8x.DrawText("" + PerfectPlayBonus.ToString(), new Vector2(417, 157), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
                 int TotalScore = 0;

@@ -80,7 +80,7 @@ namespace RobotRiot
                 cam.position.Y += (int)vvv.Y;
                 // The clamp limits are the map size minus the screen size, so the top-left camera
                 // position keeps a full screen inside the first map layer.
-                cam.ClampToArea(0,0, (int)tileMap.mapLayers[0].GetWidthInPixels() - ScreenW, (int)tileMap.mapLayers[0].GetHeightInPixels() - ScreenH);
+                cam.ClampToArea(0,0, tileMap.mapLayers[0].GetWidthInPixels() - ScreenW, tileMap.mapLayers[0].GetHeightInPixels() - ScreenH);
 
                 if (GamePadMenuSelection == 0)
                     PassedMenu.SetAnimation("Passed Next Highlight", true);
@@ -598,7 +598,7 @@ namespace RobotRiot
                         {
                             Bot.Position.X = FlyerStartLocation.X;
                             Bot.Position.Y = FlyerStartLocation.Y;
-                            RespawnBot(new Vector2((float)FlyerStartLocation.X, (float)FlyerStartLocation.Y));
+                            RespawnBot(new Vector2(FlyerStartLocation.X, FlyerStartLocation.Y));
                         }
                     }
                     // The bot is rebuilt at the checkpoint only after the checkpoint's own respawn
@@ -631,7 +631,7 @@ namespace RobotRiot
                 {
 
                     if (cam.EventCount < MenuIntro)
-                        cam.LockToEventTarget(new Vector2((int)DataRegistry.EventDestination.X, (int)DataRegistry.EventDestination.Y), ScreenW, ScreenH);
+                        cam.LockToEventTarget(new Vector2(DataRegistry.EventDestination.X, DataRegistry.EventDestination.Y), ScreenW, ScreenH);
 
                     if (cam.EventCount >= MenuHighScoresScreen)
                         DataRegistry.EventScrollDone = true;
