@@ -25,8 +25,7 @@ namespace RobotRiot
             rect = this.MenuAtlas.GetSourceRectangle("creditbot2");
             Textures.draw(MenuAtlas.Texture,new Point(320,36),rect);
 
-            int centerx;
-            centerx = DataRegistry.scorefont.MeasureString("Design");
+            int centerx = DataRegistry.scorefont.MeasureString("Design");
             // Each line is centered on x = 240 by subtracting half its measured width, then
             // shifted by the CreditsX and CreditsY scroll offsets.
             DataRegistry.scorefont.DrawText("Design", new Vector2(240-centerx / 2+ CreditsX, CreditsY), new Color(255, 255, 255, 255));
@@ -583,8 +582,7 @@ namespace RobotRiot
                 // Time2250 stays 0 when the time limit is passed, so the total below only ever
                 // adds a time bonus the player earned.
                 int Time2250 = 0;
-                int ElapsedTime = 0;
-                ElapsedTime = time_to_int(elapsedTime);
+                int ElapsedTime = time_to_int(elapsedTime);
                 // The time bonus is 10 points for each second under 120. A 45 second run gives
                 // (120 - 45) * 10 = 750, and 120 seconds or more gives 0.
                 if (120 - ElapsedTime > 0)
@@ -599,10 +597,9 @@ namespace RobotRiot
                 }
 
                 //life bonus
-                int LifeBonus = 0;
                 // Each remaining life is worth 2000: 3 lives give 6000. A negative Lifes value
                 // would make this bonus negative and lower the total.
-                LifeBonus = DataRegistry.Lifes * 2000;
+                int LifeBonus = DataRegistry.Lifes * 2000;
                 DataRegistry.font8x.DrawText("" + LifeBonus.ToString(), new Vector2(417, 143), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
                 int PerfectPlayBonus = 0;
@@ -611,8 +608,7 @@ namespace RobotRiot
                     PerfectPlayBonus = 20000;
                 }
                 DataRegistry.font8x.DrawText("" + PerfectPlayBonus.ToString(), new Vector2(417, 157), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
-                int TotalScore = 0;
-                TotalScore = diamondScore + Time2250 + LifeBonus + PerfectPlayBonus;
+                int TotalScore = diamondScore + Time2250 + LifeBonus + PerfectPlayBonus;
 
                 // This draw runs every frame while the passed menu is shown or coming up.
                 // ScoreAdded makes the bonus get added to the score once, not once per frame, so
