@@ -313,14 +313,14 @@ namespace RobotRiot
             CopsShip.Animate(DataRegistry.MainCamera, new Vector2(CopShipLocation.X, CopShipLocation.Y),
                 true);
 
-            DRRectangle dragDestination = MenuAtlas.GetSourceRectangle("drag");
+            DRRectangle dragSource = MenuAtlas.GetSourceRectangle("drag");
             // The tow line is drawn relative to the police ship, 57 px to its left and 28 px below
             // it, so it follows the ship as it moves.
-            Textures.draw(MenuAtlas.Texture, new Vector2(CopShipLocation.X - 57, CopShipLocation.Y + 28), dragDestination,
+            Textures.draw(MenuAtlas.Texture, new Vector2(CopShipLocation.X - 57, CopShipLocation.Y + 28), dragSource,
                 new Color(255, 255, 255, (int)CopShipAlpha));
 
-            DRRectangle shipDestination = MenuAtlas.GetSourceRectangle("ship1");
-            Textures.draw(MenuAtlas.Texture, CaptureShipLocation, shipDestination, new Color(255, 255, 255, 255));
+            DRRectangle shipSource = MenuAtlas.GetSourceRectangle("ship1");
+            Textures.draw(MenuAtlas.Texture, CaptureShipLocation, shipSource, new Color(255, 255, 255, 255));
         }
       
      
@@ -575,13 +575,13 @@ namespace RobotRiot
                 new Vector2(CopShipLocation.X, CopShipLocation.Y),
                 true);
 
-            DRRectangle dragDestination = MenuAtlas.GetSourceRectangle("drag");
+            DRRectangle dragSource = MenuAtlas.GetSourceRectangle("drag");
             Textures.draw(MenuAtlas.Texture,
-                new Vector2(CopShipLocation.X - 57, CopShipLocation.Y + 28), dragDestination,
+                new Vector2(CopShipLocation.X - 57, CopShipLocation.Y + 28), dragSource,
                 new Color(255, 255, 255, (int)CopShipAlpha));
 
-            DRRectangle shipDestination = MenuAtlas.GetSourceRectangle("redship_detail");
-            Textures.draw(MenuAtlas.Texture, CaptureShipLocation, shipDestination, new Color(255, 255, 255, 255));
+            DRRectangle shipSource = MenuAtlas.GetSourceRectangle("redship_detail");
+            Textures.draw(MenuAtlas.Texture, CaptureShipLocation, shipSource, new Color(255, 255, 255, 255));
         }
         /// <summary>
         /// Every screen is drawn to a 480x320 render target. That target is then scaled up for the

@@ -230,34 +230,34 @@ namespace RobotRiot
             {
                 for (int t = xLoc; t <= xLoc2; t++)
                 {
-                    bool fail = true;
+                    bool cellRead = true;
                     Tile cell = new Tile(Walkability.Unknown, -1);
 
                     // Cells past the right or bottom edge of the map are skipped entirely.
-                    // Negative indices still enter this block, but they set fail to false so no
+                    // Negative indices still enter this block, but they set cellRead to false so no
                     // tile is read.
                     if (t <= mapLayer.mapWidth - 1 && i <= mapLayer.mapHeight - 1)
                     {
-                        if (t < 0) { fail = false; }
-                        else if (i < 0 || i > mapLayer.mapHeight - 1) { fail = false; }
+                        if (t < 0) { cellRead = false; }
+                        else if (i < 0 || i > mapLayer.mapHeight - 1) { cellRead = false; }
                         else
                             cell = mapLayer.mapLayers[0].GetCellIndex(t, i);
 
                         // Only cells that were actually read and are not NotWalkable are tested
                         // against the 7x3 shot rectangle.
-                        if (fail && cell.walkable != Walkability.Unknown)
+                        if (cellRead && cell.walkable != Walkability.Unknown)
                         {
                             // Create the rectangle for the tile being checked
                             mask.X = t << 5;
                             mask.Y = i << 5;
                             // Intersect with the shot
-                            Vector2 info = Misc.Collisions.GetIntersectionDepth(new DRRectangle(bullet.Location.X, bullet.Location.Y, 7, 3), mask);
+                            Vector2 depth = Misc.Collisions.GetIntersectionDepth(new DRRectangle(bullet.Location.X, bullet.Location.Y, 7, 3), mask);
                             // run if intersection with tile on a horizontal axis
-                            if (info.X > 0 || info.X < 0)
+                            if (depth.X > 0 || depth.X < 0)
                             {
                                 // Calculate offset on a per pixel basis
                                 // left side collision
-                                if (info.X < 0)
+                                if (depth.X < 0)
                                 {
                                     // add 7 to point to end of bullet
                                     relX = Math.Abs(bullet.Location.X + 7 - t * 32);
@@ -294,14 +294,14 @@ namespace RobotRiot
                                         if (!bullet.Special)
                                         {
                                             // create the impact animation
-                                            if (info.X < 0)
+                                            if (depth.X < 0)
                                             {
                                                 // add 7 to offset end of beam
-                                                GetBotAttackExplosion().SetExplosion(new Point(bullet.Location.X - (int)Math.Abs(info.X) + 7 + 5, bullet.Location.Y));
+                                                GetBotAttackExplosion().SetExplosion(new Point(bullet.Location.X - (int)Math.Abs(depth.X) + 7 + 5, bullet.Location.Y));
                                             }
                                             else
                                             {
-                                                GetBotAttackExplosion().SetExplosion(new Point(bullet.Location.X + (int)Math.Abs(info.X) - 5, bullet.Location.Y));
+                                                GetBotAttackExplosion().SetExplosion(new Point(bullet.Location.X + (int)Math.Abs(depth.X) - 5, bullet.Location.Y));
                                             }
                                         }
                                         else

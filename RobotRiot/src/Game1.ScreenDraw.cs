@@ -482,8 +482,8 @@ namespace RobotRiot
             DrawHud();
 
             DataRegistry.hudfont.DrawText(string.Format("{0:d6}", DataRegistry.Score.GetScore()), new Vector2(5, 35), new Color(255, 255, 255, 255));
-            DRRectangle rect1 = ThemeAtlas.GetSourceRectangle("bot_right");
-            Textures.draw(ThemeAtlas.Texture, new Point((int)(22 - rect1.Width / 2), (int)(302 - rect1.Height / 2)), rect1);
+            DRRectangle livesIcon = ThemeAtlas.GetSourceRectangle("bot_right");
+            Textures.draw(ThemeAtlas.Texture, new Point((int)(22 - livesIcon.Width / 2), (int)(302 - livesIcon.Height / 2)), livesIcon);
 
             // Lives are printed only while the count is zero or more. A negative count shows just
             // the icon.
@@ -579,16 +579,16 @@ namespace RobotRiot
                 // out together with PassedMenu.
                 DataRegistry.font8x.DrawText("" + diamondScore.ToString(), new Vector2(417, 115), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
-                // Time2250 stays 0 when the time limit is passed, so the total below only ever
+                // TimeBonus stays 0 when the time limit is passed, so the total below only ever
                 // adds a time bonus the player earned.
-                int Time2250 = 0;
+                int TimeBonus = 0;
                 int ElapsedTime = time_to_int(elapsedTime);
                 // The time bonus is 10 points for each second under 120. A 45 second run gives
                 // (120 - 45) * 10 = 750, and 120 seconds or more gives 0.
                 if (120 - ElapsedTime > 0)
                 {
-                    Time2250 = (120 - ElapsedTime) * 10;
-                    DataRegistry.font8x.DrawText("" + Time2250.ToString(), new Vector2(417, 129), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
+                    TimeBonus = (120 - ElapsedTime) * 10;
+                    DataRegistry.font8x.DrawText("" + TimeBonus.ToString(), new Vector2(417, 129), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
 
                 }
                 else
@@ -608,7 +608,7 @@ namespace RobotRiot
                     PerfectPlayBonus = 20000;
                 }
                 DataRegistry.font8x.DrawText("" + PerfectPlayBonus.ToString(), new Vector2(417, 157), new Color(255, 255, 255, (int)(byte)(PassedMenu.GetAlpha() * 255)), true);
-                int TotalScore = diamondScore + Time2250 + LifeBonus + PerfectPlayBonus;
+                int TotalScore = diamondScore + TimeBonus + LifeBonus + PerfectPlayBonus;
 
                 // This draw runs every frame while the passed menu is shown or coming up.
                 // ScoreAdded makes the bonus get added to the score once, not once per frame, so

@@ -75,9 +75,9 @@ namespace RobotRiot
                 // The camera keeps tracking while the passed menu is up, so the shake still plays
                 // behind the menu.
                 cam.LockToTarget(new Point((int)Bot.Position.X, (int)Bot.Position.Y), DataRegistry.CameraLockPoint1, new Vector2(40, 40), ScreenW, ScreenH, false, false, false);
-                Vector2 vvv = DataRegistry.QuakeMang.quake.QuakeVector();
-                cam.position.X += (int)vvv.X;
-                cam.position.Y += (int)vvv.Y;
+                Vector2 shake = DataRegistry.QuakeMang.quake.QuakeVector();
+                cam.position.X += (int)shake.X;
+                cam.position.Y += (int)shake.Y;
                 // The clamp limits are the map size minus the screen size, so the top-left camera
                 // position keeps a full screen inside the first map layer.
                 cam.ClampToArea(0,0, tileMap.mapLayers[0].GetWidthInPixels() - ScreenW, tileMap.mapLayers[0].GetHeightInPixels() - ScreenH);
@@ -536,9 +536,9 @@ namespace RobotRiot
 
                         // Screen shake is added after the camera is placed on its target and
                         // before clamping, so a shake can never show past the map edges.
-                        Vector2 vvv = DataRegistry.QuakeMang.quake.QuakeVector();
-                        cam.position.X += (int)vvv.X;
-                        cam.position.Y += (int)vvv.Y;
+                        Vector2 shake = DataRegistry.QuakeMang.quake.QuakeVector();
+                        cam.position.X += (int)shake.X;
+                        cam.position.Y += (int)shake.Y;
                         cam.ClampToArea(0,0 ,tileMap.mapLayers[0].GetWidthInPixels() - ScreenW, tileMap.mapLayers[0].GetHeightInPixels() - ScreenH);
                     }
                     else
