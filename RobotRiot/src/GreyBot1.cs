@@ -136,8 +136,8 @@ namespace RobotRiot
 
                     // Centres the sprite on the shot location, e.g. a 10 wide source rectangle is
                     // drawn 5 pixels left of the location.
-                    drawLocation.X = (int)(MyShots[x].Location.X - cam.position.X - ((double)MyRect.Width * 0.5));
-                    drawLocation.Y = (int)(MyShots[x].Location.Y - cam.position.Y - ((double)MyRect.Height * 0.5));
+                    drawLocation.X = (int)(MyShots[x].Location.X - cam.position.X - (MyRect.Width * 0.5));
+                    drawLocation.Y = (int)(MyShots[x].Location.Y - cam.position.Y - (MyRect.Height * 0.5));
 
                     Textures.draw(ThemeAtlas.Texture, drawLocation, MyRect);
                 }
@@ -246,7 +246,7 @@ namespace RobotRiot
 
             int x2, y2;
             x2 = (bullet.Location.X + 3) / 32;
-            y2 = (bullet.Location.Y + (int)(1)) / 32;
+            y2 = (bullet.Location.Y + 1) / 32;
 
             int offSetX = 0;
 

@@ -286,7 +286,7 @@ namespace RobotRiot
                             rect.X = i << 5;
                             rect.Y = j << 5;
 
-                            Vector2 penetration = RobotRiot.Misc.Collisions.GetIntersectionDepth(new DRRectangle((float)bullet.Location.X, (float)bullet.Location.Y, 10, 3), rect);
+                            Vector2 penetration = RobotRiot.Misc.Collisions.GetIntersectionDepth(new DRRectangle(bullet.Location.X, bullet.Location.Y, 10, 3), rect);
 
                             // Only a horizontal overlap counts. PixelIntersection becomes the
                             // column inside the tile, measured from the tile's left edge, that is
@@ -580,7 +580,7 @@ namespace RobotRiot
                 // Integer truncation. Because |short| <= |long|, decInc is 0 unless both deltas
                 // have equal size, where it is ±1. For example, 3/5 gives 0, so only the starting
                 // row or column is checked.
-                decInc = (int)(((float)shortLen / (float)longLen));
+                decInc = (int)(((float)shortLen / longLen));
             }
 
             int sign = longLen < 0 ? -1 : 1;
@@ -594,7 +594,7 @@ namespace RobotRiot
                 while (y_off != longLen)
                 {
 
-                    if (map.mapLayers[0].GetCellIndex((int)(x + (y_off * decInc)), y + y_off).walkable != Tile_Engine.Walkability.Unknown)
+                    if (map.mapLayers[0].GetCellIndex((x + (y_off * decInc)), y + y_off).walkable != Tile_Engine.Walkability.Unknown)
                     {
                         return false;
                     }
@@ -604,7 +604,7 @@ namespace RobotRiot
 
                         // Crates are treated as 32x32 boxes centered on their position, compared
                         // against the pixel box of the current cell.
-                        if (crate.Alive && Collisions.BoundingBoxCheck(new DRRectangle((int)(x + (y_off * decInc)) * 32, (y + y_off) * 32, 32, 32), new DRRectangle((int)crate.Position.X - 16, (int)crate.Position.Y - 16, 32, 32)))
+                        if (crate.Alive && Collisions.BoundingBoxCheck(new DRRectangle((x + (y_off * decInc)) * 32, (y + y_off) * 32, 32, 32), new DRRectangle((int)crate.Position.X - 16, (int)crate.Position.Y - 16, 32, 32)))
                         {
                             return false;
                         }
@@ -621,7 +621,7 @@ namespace RobotRiot
                 while (x_off != longLen)
                 {
 
-                    if (map.mapLayers[0].GetCellIndex(x + x_off, (int)y + (x_off * decInc)).walkable != Tile_Engine.Walkability.Unknown)
+                    if (map.mapLayers[0].GetCellIndex(x + x_off, y + (x_off * decInc)).walkable != Tile_Engine.Walkability.Unknown)
                     {
                         return false;
                     }
@@ -630,7 +630,7 @@ namespace RobotRiot
                     {
                         Crate crate = map.Crates[i];
 
-                        if (crate.Alive && Collisions.BoundingBoxCheck(new DRRectangle((x + x_off) * 32, ((int)y + (x_off * decInc)) * 32, 32, 32), new DRRectangle((int)crate.Position.X - 16, (int)crate.Position.Y - 16, 32, 32)))
+                        if (crate.Alive && Collisions.BoundingBoxCheck(new DRRectangle((x + x_off) * 32, (y + (x_off * decInc)) * 32, 32, 32), new DRRectangle((int)crate.Position.X - 16, (int)crate.Position.Y - 16, 32, 32)))
                         {
                             return false;
                         }

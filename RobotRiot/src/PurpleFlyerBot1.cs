@@ -111,7 +111,7 @@ namespace RobotRiot
             {
                 if (MyShots[i].Alive)
                 {
-                    ShotAnimation.Animate(cam, new Vector2((float)MyShots[i].Location.X, (float)MyShots[i].Location.Y));
+                    ShotAnimation.Animate(cam, new Vector2(MyShots[i].Location.X, MyShots[i].Location.Y));
 
                 }
             }
@@ -263,7 +263,7 @@ namespace RobotRiot
                             Level_Box.Y = a << 5;
 
 
-                            Vector2 intersectionDepth = Collisions.GetIntersectionDepth(new DRRectangle((float)bullet.Location.X, (float)bullet.Location.Y, 3, 1),
+                            Vector2 intersectionDepth = Collisions.GetIntersectionDepth(new DRRectangle(bullet.Location.X, bullet.Location.Y, 3, 1),
                                                                                          Level_Box);
                             // a collision is happenin!
                             if (intersectionDepth.X > 0f || intersectionDepth.X < 0f)
@@ -529,7 +529,7 @@ namespace RobotRiot
             }
 
             int step = (w < 0) ? -1 : 1;
-            float slope = (w == 0) ? h : (float)h / (float)w;
+            float slope = (w == 0) ? h : (float)h / w;
 
             TileMap CurrTileMap = DataRegistry.CurrentTileMap;
 
