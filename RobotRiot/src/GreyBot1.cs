@@ -468,12 +468,11 @@ namespace RobotRiot
         /// <returns></returns>
         public override bool HandlePlayerAttackCollision(DRRectangle rect, bool fresh, float velocity, int dmg)
         {
-            bool result = false;
 
             // A robot already playing its death animation cannot be hit again or score twice.
             if (!Alive || IsDieing) return false;
 
-            result = Misc.Collisions.BoundingBoxCheck(rect,
+            bool result = Misc.Collisions.BoundingBoxCheck(rect,
                 new DRRectangle((int)Position.X + CollisionRect.X, (int)Position.Y + CollisionRect.Y,
                 CollisionRect.Width, CollisionRect.Height));
 

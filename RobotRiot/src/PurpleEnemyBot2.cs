@@ -508,10 +508,7 @@ namespace RobotRiot
                 return false;
             }
 
-            bool col = Collisions.BoundingBoxCheck(rect, new DRRectangle((int)Position.X + CollisionRect.X, (int)Position.Y + CollisionRect.Y, CollisionRect.Width, CollisionRect.Height));
-
-
-            return col;
+            return Collisions.BoundingBoxCheck(rect, new DRRectangle((int)Position.X + CollisionRect.X, (int)Position.Y + CollisionRect.Y, CollisionRect.Width, CollisionRect.Height));
         }
 
         public override int HandleBulletPlayerCollision(DRRectangle rect)
