@@ -326,10 +326,10 @@ namespace RobotRiot
 
                             if (height > 0 && t.walkable == Walkability.Solid)
                             {
-                                int tempHeight = 32 - height;
+                                int surfaceOffset = 32 - height;
                                 // Y of the solid surface in this column: with height 10 in row 3,
                                 // that is 3*32 + 22 - 32 = 86.
-                                float currentSolidY = ((y) * 32) + tempHeight - 32;
+                                float currentSolidY = ((y) * 32) + surfaceOffset - 32;
 
                                 float distance = Math.Abs(bullet.Location.Y - currentSolidY);
                                 // Shots more than 25 pixels from the surface stop; closer ones

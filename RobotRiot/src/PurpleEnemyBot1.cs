@@ -69,8 +69,8 @@ namespace RobotRiot
             CollisionRect = new DRRectangle(-20, -22, 40, 45);
             for (int x = 0; x < 7; x++)
             {
-                GenericBullet m = new GenericBullet();
-                MyShots.Add(m);
+                GenericBullet shot = new GenericBullet();
+                MyShots.Add(shot);
             }
             IsAttacking = false;
             WasAttacking = false;
@@ -106,50 +106,50 @@ namespace RobotRiot
         /// </summary>
         private void FireBullet()
         {
-            GenericBullet m = null;
+            GenericBullet shot = null;
             int i;
 
             for (i = 0; i < MyShots.Count; i++)
             {
                 if (MyShots[i].Alive == false)
                 {
-                    m = MyShots[i];
+                    shot = MyShots[i];
                     break;
                 }
             }
             // When all seven shots are in flight, the first one is taken over and restarted from
             // the bot.
-            if (m == null)
+            if (shot == null)
             {
-                m = MyShots[0];
+                shot = MyShots[0];
 
             }
 
 
-            m.Location.Y = (int)Position.Y - 8;
+            shot.Location.Y = (int)Position.Y - 8;
             int xOffset = 0; ;
 
             if (IsAttackRight)
             {
                 xOffset = 14;
-                m.Velocity.X = 9;
+                shot.Velocity.X = 9;
                 ShotAnimation.SetAnimation("SmallShot_right", true);
             }
             else
             {
                 xOffset = -14;
-                m.Velocity.X = -9;
+                shot.Velocity.X = -9;
                 ShotAnimation.SetAnimation("SmallShot_left", true);
             }
 
 
-            m.Location.X = (int)Position.X + xOffset;
-            m.Alive = true;
-            m.CollisionRect.Width = 3;
-            m.CollisionRect.Height = 1;
-            m.CollisionRect.X = m.Location.X;
-            m.CollisionRect.Y = m.Location.Y;
-            m.Traveled = 0;
+            shot.Location.X = (int)Position.X + xOffset;
+            shot.Alive = true;
+            shot.CollisionRect.Width = 3;
+            shot.CollisionRect.Height = 1;
+            shot.CollisionRect.X = shot.Location.X;
+            shot.CollisionRect.Y = shot.Location.Y;
+            shot.Traveled = 0;
             // The next attack waits between AttackDelay and AttackDelay + 56 frames. With
             // AttackDelay at 30 that is 30 to 86 frames, counted down in DoCombat.
             AttackCoolDown = AttackDelay + DataRegistry.Rand.Next(57);
@@ -190,7 +190,7 @@ namespace RobotRiot
             int cellX;
             int cellY;
             Tile tile;
-            int columnHeight;
+            int column;
             DRRectangle tilerect = DRRectangle.Empty;
             Vector2 depth;
 
@@ -202,7 +202,7 @@ namespace RobotRiot
             rect.Y = cellY;
             rect.Width = (bullet.Location.X + 3) / 32;
             rect.Height = (bullet.Location.Y + 1) / 32;
-            columnHeight = 0;
+            column = 0;
             tilerect.Width = 32;
             tilerect.Height = 32;
 
@@ -248,32 +248,32 @@ namespace RobotRiot
                                 // The column inside the tile (0 to 31) used to index the height
                                 // profile. It is clamped below because the 3-pixel box can reach
                                 // 32 or more.
-                                columnHeight = Math.Abs((bullet.Location.X + 3) - (x * 32));
+                                column = Math.Abs((bullet.Location.X + 3) - (x * 32));
                             }
                             else
                             {
-                                columnHeight = Math.Abs(bullet.Location.X - (x * 32));
+                                column = Math.Abs(bullet.Location.X - (x * 32));
                             }
 
 
-                            if (columnHeight >= 32)
+                            if (column >= 32)
                             {
-                                columnHeight = 31;
+                                column = 31;
                             }
 
                             // The heightmap row is tile_id - 1, so tile ids are taken to start at
                             // 1 for tiles with a profile.
-                            int bh = heightmap[tile.tile_id - 1, columnHeight];
+                            int bh = heightmap[tile.tile_id - 1, column];
 
                             if (bh > 0 && tile.walkable == Walkability.Solid)
                             {
                                 int pen = 32 - bh;
-                                // act is the Y of the surface in this column. For example, y = 5
-                                // with bh = 20 gives pen 12 and act 140. The bullet explodes only
-                                // when it is more than 25 pixels from that surface.
-                                float act = y * 32 + pen - 32;
+                                // surfaceY is the Y of the surface in this column. For example,
+                                // y = 5 with bh = 20 gives pen 12 and surfaceY 140. The bullet
+                                // explodes only when it is more than 25 pixels from that surface.
+                                float surfaceY = y * 32 + pen - 32;
 
-                                if (Math.Abs(bullet.Location.Y - act) > 25)
+                                if (Math.Abs(bullet.Location.Y - surfaceY) > 25)
                                 {
                                     bullet.Alive = false;
                                     ExplosionLocation.X = bullet.Location.X;
@@ -466,7 +466,7 @@ namespace RobotRiot
 
             int w = x2 - x;
             int h = y2 - y;
-            int d1;
+            int step;
             bool Ystepping;
             // When the line is steeper than it is wide, w and h are swapped, so the loop always
             // steps one cell at a time along the major axis.
@@ -482,7 +482,7 @@ namespace RobotRiot
                 Ystepping = false;
             }
 
-            if (w < 0) d1 = -1; else d1 = 1;
+            if (w < 0) step = -1; else step = 1;
             float ratio;
             if (w == 0)
             {
@@ -498,11 +498,11 @@ namespace RobotRiot
             TileMap map = DataRegistry.CurrentTileMap;
             if (Ystepping)
             {
-                for (int i = 0; i != w; i += d1)
+                for (int i = 0; i != w; i += step)
                 {
 
-                    Tile Ret = map.mapLayers[0].GetCellIndex((int)(x + (i * ratio)), (y + i));
-                    if (Ret.walkable != Walkability.Unknown)
+                    Tile tile = map.mapLayers[0].GetCellIndex((int)(x + (i * ratio)), (y + i));
+                    if (tile.walkable != Walkability.Unknown)
                     {
                         return false;
                     }
@@ -527,10 +527,10 @@ namespace RobotRiot
             }
             else
             {
-                for (int i = 0; i != w; i += d1)
+                for (int i = 0; i != w; i += step)
                 {
-                    Tile Ret = map.mapLayers[0].GetCellIndex((x + i), (int)(y + (i * ratio)));
-                    if (Ret.walkable != Walkability.Unknown)
+                    Tile tile = map.mapLayers[0].GetCellIndex((x + i), (int)(y + (i * ratio)));
+                    if (tile.walkable != Walkability.Unknown)
                     {
                         return false;
                     }

@@ -288,13 +288,13 @@ namespace RobotRiot
                                 // Height-map rows are indexed by tile_id - 1, so tile ids must
                                 // start at 1 for any tile that is not Open. A height of 0 in that
                                 // column means empty, and the shot passes.
-                                int vector = heights[currTile.tile_id - 1, Vectoridx];
-                                if (vector > 0)
+                                int height = heights[currTile.tile_id - 1, Vectoridx];
+                                if (height > 0)
                                 {
                                     if (currTile.walkable == Walkability.Solid)
                                     {
 
-                                        int ydiff = 32 - vector;
+                                        int ydiff = 32 - height;
                                         // This gives the surface height in pixels. For example,
                                         // with a = 3 and a column height of 10, ydiff is 22 and
                                         // CollideHeight is 96 + 22 - 32 = 86. The shot only
