@@ -218,8 +218,8 @@ namespace RobotRiot
             for (int i = 0; i < Platforms.Count; i++)
             {
                 if (Platforms[i].Alive)
-                    DiscAnimation.Animate(cam, new Vector2((float)Platforms[i].NextPoint.X,
-                        (float)Platforms[i].NextPoint.Y));
+                    DiscAnimation.Animate(cam, new Vector2(Platforms[i].NextPoint.X,
+                        Platforms[i].NextPoint.Y));
             }
 
             BossAnimation.Animate(cam, Position);

@@ -217,7 +217,7 @@ namespace RobotRiot
             for (int i = 0; i < 10; i++)
             {
                 // Angles are in degrees and are converted with ToRadians before Cos and Sin.
-                Vector2 attackvector = new Vector2((float)(float)Math.Cos(MathHelper.ToRadians(195 + (i * 20))), (float)Math.Sin(MathHelper.ToRadians(195 + (i * 20))));
+                Vector2 attackvector = new Vector2((float)Math.Cos(MathHelper.ToRadians(195 + (i * 20))), (float)Math.Sin(MathHelper.ToRadians(195 + (i * 20))));
                 AttackVectorsLH.Add(attackvector);
             }
             
@@ -257,13 +257,13 @@ namespace RobotRiot
                         // Special shots are drawn as a static atlas frame centred on Location.
                         // Beams use their animation, anchored at Location.
                         DRRectangle rect = ThemeAtlas.GetSourceRectangle("cieling_turret_shot2");
-                        DLoc.X = (int)((MyBotShots[j].Location.X - (rect.Width / 2.0f)) - (int)cam.position.X);
-                        DLoc.Y = (int)((MyBotShots[j].Location.Y - (rect.Height / 2.0f)) - (int)cam.position.Y);
+                        DLoc.X = (int)((MyBotShots[j].Location.X - (rect.Width / 2.0f)) - cam.position.X);
+                        DLoc.Y = (int)((MyBotShots[j].Location.Y - (rect.Height / 2.0f)) - cam.position.Y);
                         Textures.draw(ThemeAtlas.Texture, DLoc, rect);
                     }
                     else
                     {
-                        MyBotShots[j].ShotAnimation.Animate(cam, new Vector2((int)MyBotShots[j].Location.X, (int)MyBotShots[j].Location.Y));
+                        MyBotShots[j].ShotAnimation.Animate(cam, new Vector2(MyBotShots[j].Location.X, MyBotShots[j].Location.Y));
                     }
                 }
             }
@@ -331,22 +331,22 @@ namespace RobotRiot
                 {
                     if (!CapeRight)
                     {
-                        BossCapeAnimation.Animate(cam, new Vector2((float)(Position.X - 18), (float)(Position.Y + 8)));
+                        BossCapeAnimation.Animate(cam, new Vector2(Position.X - 18, Position.Y + 8));
                     }
                     else
                     {
-                        BossCapeAnimation.Animate(cam, new Vector2((float)(Position.X + 18), (float)(Position.Y + 8)));
+                        BossCapeAnimation.Animate(cam, new Vector2(Position.X + 18, Position.Y + 8));
                     }
                 }
                 else
                 {
                     if (!CapeRight)
                     {
-                        BossCapeAnimation.Animate(cam, new Vector2((float)(Position.X - 21), (float)(Position.Y + 6)));
+                        BossCapeAnimation.Animate(cam, new Vector2(Position.X - 21, Position.Y + 6));
                     }
                     else
                     {
-                        BossCapeAnimation.Animate(cam, new Vector2((float)(Position.X + 21), (float)(Position.Y + 6)));
+                        BossCapeAnimation.Animate(cam, new Vector2(Position.X + 21, Position.Y + 6));
                     }
                 }
                 
@@ -768,7 +768,7 @@ namespace RobotRiot
 
                                     // The shot only explodes when it is more than 25 units from
                                     // the computed surface. Shots near the surface top pass on.
-                                    if (System.Math.Abs((float)bullet.Location.Y - TileTop) > 25)
+                                    if (System.Math.Abs(bullet.Location.Y - TileTop) > 25)
                                     {
                                         GenericExplosion Ex = GetExplosion();
                                         Ex.Location.X = bullet.Location.X;
@@ -1098,7 +1098,7 @@ namespace RobotRiot
             // The sine bob of about 0.5 units per tick is paused during attacks, so attacks keep a
             // steady aim height.
             if(!IsAttacking)
-            Position.Y = (float)(Position.Y + 0.5 * Math.Sin((double)waveCount * 0.1));
+            Position.Y = (float)(Position.Y + 0.5 * Math.Sin(waveCount * 0.1));
             PlayerPosition.X = player.Position.X;
             PlayerPosition.Y = player.Position.Y;
 

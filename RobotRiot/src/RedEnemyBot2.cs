@@ -322,7 +322,7 @@ namespace RobotRiot
                         }
                         else
                         {
-                            tile = (Tile)map.mapLayers[0].GetCellIndex(j, i);
+                            tile = map.mapLayers[0].GetCellIndex(j, i);
                         }
                         
 
