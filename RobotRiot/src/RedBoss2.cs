@@ -225,14 +225,14 @@ namespace RobotRiot
             BossAnimation.Animate(cam, Position);
             
             
-            Vector2 temp = Vector2.Zero;
+            Vector2 location = Vector2.Zero;
             for(int i=0;i<MyExplosions.Count; i++)
             {
                 if (MyExplosions[i].Alive == true)
                 {
-                    temp.X = MyExplosions[i].Location.X;
-                    temp.Y = MyExplosions[i].Location.Y;
-                    MyExplosions[i].ExplosionAnimation.Animate(cam, temp);
+                    location.X = MyExplosions[i].Location.X;
+                    location.Y = MyExplosions[i].Location.Y;
+                    MyExplosions[i].ExplosionAnimation.Animate(cam, location);
                 } 
             }      
             
@@ -245,9 +245,9 @@ namespace RobotRiot
 
                
 
-            temp.X = ExplosionLocation.X;
-            temp.Y = ExplosionLocation.Y;
-            ExplosionAnimation.Animate(cam, temp);
+            location.X = ExplosionLocation.X;
+            location.Y = ExplosionLocation.Y;
+            ExplosionAnimation.Animate(cam, location);
            
            
 
@@ -341,24 +341,24 @@ namespace RobotRiot
 
 
             b.Location.Y = (int)Position.Y + 4;
-            int localaccount = 0;
+            int offset = 0;
             if (GoingRight == true)
             {
                 b.Velocity.X = 32;
-                localaccount = 40;
+                offset = 40;
                 b.ShotAnimation.SetAnimation("beam", true);
             }
             else
             {
                 b.Velocity.X = -32;
-                localaccount = -40;
+                offset = -40;
 
                 b.ShotAnimation.SetAnimation("beam", true);
             }
 
             // The shot starts 40 pixels in front of the boss and 4 pixels below its centre. It
             // moves 32 pixels a frame.
-            b.Location.X = (int)Position.X + localaccount;
+            b.Location.X = (int)Position.X + offset;
             b.Alive = true;
 
             b.CollisionRect.Width = 7;
@@ -993,7 +993,7 @@ namespace RobotRiot
 
         void DoExit(Sprite player)
         {
-            bool IsTailAlive = true;
+            bool explosionsDone = true;
             // Discs are destroyed from index 3 down to 0, so Platforms and the first four
             // MyExplosions entries must stay index-aligned. The delay is set to 3 and then
             // decremented straight away, so a new explosion starts every third frame.
@@ -1015,7 +1015,7 @@ namespace RobotRiot
             {
                 if (MyExplosions[i].Alive == true)
                 {
-                    IsTailAlive = false;
+                    explosionsDone = false;
                     MyExplosions[i].ExplosionAnimation.Update();
                     if (MyExplosions[i].ExplosionAnimation.IsFinished() == true)
                     {
@@ -1026,7 +1026,7 @@ namespace RobotRiot
             }
             // The boss only starts to flee once no explosion is still playing. The first call
             // always starts one, so this cannot happen on the first frame.
-            if (IsTailAlive == true)
+            if (explosionsDone == true)
             {
                 TailAlive = false;
             }

@@ -472,10 +472,10 @@ namespace RobotRiot
                 Alive = false;
                 DataRegistry.Score.AddScore(5000);
 
-                Vector2 parent = Vector2.Zero;
-                parent.X = this.Position.X;
-                parent.Y = this.Position.Y - 15;
-                DataRegistry.ScoreDisplayEngine.AddFloatingScore(5000, parent);
+                Vector2 scoreLocation = Vector2.Zero;
+                scoreLocation.X = this.Position.X;
+                scoreLocation.Y = this.Position.Y - 15;
+                DataRegistry.ScoreDisplayEngine.AddFloatingScore(5000, scoreLocation);
                 DrawBeamCannon = false;
                 BeamCannonFresh = false;
                 IsDieing = false;
@@ -647,10 +647,10 @@ namespace RobotRiot
             DRRectangle beamCannonRect = DRRectangle.Empty;
             int xPos = (int)Position.X;
             int yPos = (int)Position.Y;
-            int yOffset = 40;
+            int xOffset = 40;
             if (!IsAttackRight)
             {
-                xPos -= yOffset;
+                xPos -= xOffset;
             }
 
             if (IsAttackRight)
@@ -883,9 +883,9 @@ namespace RobotRiot
             }
 
             int step = deltaX < 0 ? -1 : 1;
-            // result is the slope of the shorter axis per step; with deltaX zero both deltas are
+            // slope is the shorter axis's change per step; with deltaX zero both deltas are
             // zero and the loop never runs, so a same-tile line is always clear.
-            float result = deltaX == 0 ? deltaY : (deltaY / (float)deltaX);
+            float slope = deltaX == 0 ? deltaY : (deltaY / (float)deltaX);
 
             if (swap)
             {
@@ -893,7 +893,7 @@ namespace RobotRiot
                 // deltaX.
                 for (int i = 0; i != deltaX; i += step)
                 {
-                    if (tileMap.mapLayers[0].GetCellIndex((int)(x + i * result), y + i).walkable != Walkability.Unknown)
+                    if (tileMap.mapLayers[0].GetCellIndex((int)(x + i * slope), y + i).walkable != Walkability.Unknown)
                     {
                         return false;
                     }
@@ -909,7 +909,7 @@ namespace RobotRiot
 
                         // Live crates, taken as 32x32 boxes centred on their position, also block
                         // sight.
-                        if (Collisions.BoundingBoxCheck(new DRRectangle((((int)(x + i * result)) * 32), (((y + i)) * 32), 32, 32), new DRRectangle(((int)c.Position.X - 16), ((int)c.Position.Y - 16), 32, 32)))
+                        if (Collisions.BoundingBoxCheck(new DRRectangle((((int)(x + i * slope)) * 32), (((y + i)) * 32), 32, 32), new DRRectangle(((int)c.Position.X - 16), ((int)c.Position.Y - 16), 32, 32)))
                         {
                             return false;
                         }
@@ -925,7 +925,7 @@ namespace RobotRiot
                 for (int i = 0; i != deltaX; i += step)
                 {
 
-                    if (tileMap.mapLayers[0].GetCellIndex(x + i, (int)(y + i * result)).walkable != Walkability.Unknown)
+                    if (tileMap.mapLayers[0].GetCellIndex(x + i, (int)(y + i * slope)).walkable != Walkability.Unknown)
                     {
                         return false;
                     }
@@ -939,7 +939,7 @@ namespace RobotRiot
                         }
 
 
-                        if (Collisions.BoundingBoxCheck(new DRRectangle(((x + i) * 32), ((int)(y + i * result) * 32), 32, 32), new DRRectangle(((int)c.Position.X - 16), ((int)c.Position.Y - 16), 32, 32)))
+                        if (Collisions.BoundingBoxCheck(new DRRectangle(((x + i) * 32), ((int)(y + i * slope) * 32), 32, 32), new DRRectangle(((int)c.Position.X - 16), ((int)c.Position.Y - 16), 32, 32)))
                         {
                             return false;
                         }
