@@ -562,7 +562,7 @@ namespace RobotRiot
                         bool checkMe = true;
                         // Cells past the right or bottom edge are skipped; negative indices are
                         // caught by the checks below.
-                        if (xIndex <= (int)map.mapWidth - 1 && yIndex <= (int)map.mapHeight - 1)
+                        if (xIndex <= map.mapWidth - 1 && yIndex <= map.mapHeight - 1)
                         {
                             if (xIndex < 0)
                             {
@@ -619,7 +619,7 @@ namespace RobotRiot
                                         // surface's Y moved up one tile, for example height 10 in
                                         // row 60 gives 60*32+22-32 = 1910.
                                         int off = (32 - heightMarker);
-                                        float final = (float)((yIndex) * 32 + off) - 32;
+                                        float final = ((yIndex) * 32 + off) - 32;
                                         // The shot is stopped only when it is more than 25 pixels
                                         // from that line.
                                         if (Math.Abs(bullet.Location.Y - final) > 25)

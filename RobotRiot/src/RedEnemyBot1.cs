@@ -96,8 +96,8 @@ namespace RobotRiot
                     }
                     // Bullet location is world space in pixels; subtracting the camera position
                     // gives screen space.
-                    loc.X = (int)MyShots[a].Location.X - cam.position.X;
-                    loc.Y = (int)MyShots[a].Location.Y - cam.position.Y;
+                    loc.X = MyShots[a].Location.X - cam.position.X;
+                    loc.Y = MyShots[a].Location.Y - cam.position.Y;
                     Textures.draw(ThemeAtlas.Texture, loc, source);
                 }
             }
@@ -237,7 +237,7 @@ namespace RobotRiot
                                 {
                                     // Surface row inside the tile: a height of 10 on a 32 tile
                                     // gives y 22 from the top.
-                                    int y = (int)DataRegistry.TileSize - height;
+                                    int y = DataRegistry.TileSize - height;
                                     float Test = ((i * DataRegistry.TileSize) + y) - DataRegistry.TileSize;
                                     // The bullet only breaks when more than 25 pixels from Test,
                                     // so a shot flying just over a low slope passes on.
@@ -431,9 +431,9 @@ namespace RobotRiot
                 xstep = 1;
             float slope;
             if (x == 0)
-                slope = (float)(y);
+                slope = y;
             else
-                slope = (float)y / (float)x;
+                slope = (float)y / x;
             if (steep == true)
             {
                 int i = 0;
