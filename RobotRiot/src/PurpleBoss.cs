@@ -978,28 +978,28 @@ namespace RobotRiot
         {
             int minX = (int)Position.X - 50;
             int maxX = (int)Position.X + 50;
-            int chance = 0;
+            int cursorX = 0;
             if (first)
             {
-                chance = (int)player.Position.X;
-                if (chance <= maxX && chance >= minX)
+                cursorX = (int)player.Position.X;
+                if (cursorX <= maxX && cursorX >= minX)
                 {
                     do
                     {
                         // Random X lies in 533..902; the loop repeats until it falls outside the
                         // boss's band.
-                        chance = 533 + DataRegistry.Rand.Next(370); // these numbers look odd, but they are screen positions that allow the cursor to be visable obviously ON the screen.
-                    } while (chance <= maxX && chance >= minX);
+                        cursorX = 533 + DataRegistry.Rand.Next(370); // these numbers look odd, but they are screen positions that allow the cursor to be visable obviously ON the screen.
+                    } while (cursorX <= maxX && cursorX >= minX);
                 }
-                return chance;
+                return cursorX;
             }
             else
             {
                 do
                 {
-                    chance = 533 + DataRegistry.Rand.Next(370);
-                } while (chance <= maxX && chance >= minX);
-                return chance;
+                    cursorX = 533 + DataRegistry.Rand.Next(370);
+                } while (cursorX <= maxX && cursorX >= minX);
+                return cursorX;
             }
 
         }

@@ -95,9 +95,9 @@ namespace RobotRiot
 
             for (int i = 0; i < NumberOfRings; i++)
             {
-                GenericExplosion TempEx = new GenericExplosion();
-                TempEx.ExplosionAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\RedBossExplosion", tex, null, null);
-                MyExplosions.Add(TempEx);
+                GenericExplosion explosion = new GenericExplosion();
+                explosion.ExplosionAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\RedBossExplosion", tex, null, null);
+                MyExplosions.Add(explosion);
             }
 
             CollisionRect = new DRRectangle(-15, -15, 30, 30);

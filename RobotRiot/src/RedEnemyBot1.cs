@@ -331,12 +331,12 @@ namespace RobotRiot
         {
             // A dying bot ignores further hits, so score and drops are awarded only once.
             if (Alive == false || IsDieing == true) return false;
-            bool val = Collisions.BoundingBoxCheck(rect
+            bool collides = Collisions.BoundingBoxCheck(rect
                                            , new DRRectangle((int)Position.X + CollisionRect.X
                                                              , (int)Position.Y + CollisionRect.Y
                                                              , (int)CollisionRect.Width
                                                              , (int)CollisionRect.Height));
-            if (val == true)
+            if (collides == true)
             {
                 Hits -= dmg;
                 if (Hits <= 0)
@@ -364,18 +364,18 @@ namespace RobotRiot
                     MyState = MyStates.Combat;
                 }
             }
-            return val;
+            return collides;
         }
 
         public override bool HandlePlayerCollision(DRRectangle rect)
         {
             if (Alive == false || IsDieing == true) return false;
-            bool val = Collisions.BoundingBoxCheck(rect
+            bool collides = Collisions.BoundingBoxCheck(rect
                                            , new DRRectangle((int)Position.X + CollisionRect.X
                                                              , (int)Position.Y + CollisionRect.Y
                                                              , (int)CollisionRect.Width
                                                              , (int)CollisionRect.Height));
-            return val;
+            return collides;
         }
 
         /// <summary>
@@ -384,7 +384,7 @@ namespace RobotRiot
         /// </summary>
         public override int HandleBulletPlayerCollision(DRRectangle rect)
         {
-            int num = 0;
+            int hitCount = 0;
             for (int a = 0; a < MyShots.Count; a++)
             {
                 if (MyShots[a].Alive == true)
@@ -395,11 +395,11 @@ namespace RobotRiot
                         ExplosionLocation.X = rect.X + (rect.Width / 2);
                         ExplosionLocation.Y = rect.Y + (rect.Height / 2);
                         ExplosionAnimation.SetAnimation("Explode", false);
-                        num += 1;
+                        hitCount += 1;
                     }
                 }
             }
-            return num;
+            return hitCount;
         }
         /// <summary>
         /// Tile-space line walk from (x1,y1) toward (x2,y2); fails on any non-walkable cell or live
@@ -572,16 +572,16 @@ namespace RobotRiot
             if (IsDieing == false)
             {
                 BotAnimation.SetAnimation("Idle Front", true);
-                bool val = AquireEnemy(player);
+                bool acquired = AquireEnemy(player);
 
                 // After 50 updates with no sighting the guard falls back to patrol.
-                if (val == false && GuardTimer >= 50)
+                if (acquired == false && GuardTimer >= 50)
                 {
                     MyState = MyStates.Wander;
                     DoWander(player);
                     return;
                 }
-                else if (val == true)
+                else if (acquired == true)
                 {
                     MyState = MyStates.Combat;
                     DoCombat(player);

@@ -98,8 +98,8 @@ namespace RobotRiot
             }
             // CollisionRect is relative to Position; with the box at (-21,-20,42,40) a bot at
             // (100,200) covers x 79..121, y 180..220.
-            bool done = Collisions.BoundingBoxCheck(rect, new DRRectangle((int)Position.X + CollisionRect.X, (int)Position.Y + CollisionRect.Y, CollisionRect.Width, CollisionRect.Height));
-            if (done)
+            bool collides = Collisions.BoundingBoxCheck(rect, new DRRectangle((int)Position.X + CollisionRect.X, (int)Position.Y + CollisionRect.Y, CollisionRect.Width, CollisionRect.Height));
+            if (collides)
             {
 
                 Hits -= dmg;
@@ -125,13 +125,13 @@ namespace RobotRiot
                 }
                 else
                 {
-                    if (done)
+                    if (collides)
                     {
                         BotAnimation.SetTakeHit();
                     }
                 }
             }
-            return done;
+            return collides;
         }
         override public int GetPlayerHitOffsetX(bool leftside)
         {
@@ -146,9 +146,9 @@ namespace RobotRiot
 
                 return false;
             }
-            bool done = Collisions.BoundingBoxCheck(rect, new DRRectangle((int)Position.X + CollisionRect.X, (int)Position.Y + CollisionRect.Y, CollisionRect.Width, CollisionRect.Height));
+            bool collides = Collisions.BoundingBoxCheck(rect, new DRRectangle((int)Position.X + CollisionRect.X, (int)Position.Y + CollisionRect.Y, CollisionRect.Width, CollisionRect.Height));
 
-            return done;
+            return collides;
         }
 
         override public void Reset(bool fresh)
@@ -172,8 +172,8 @@ namespace RobotRiot
         }
         private void DoCombat(Sprite player)
         {
-            bool done = AquireEnemy(player);
-            if (!done) return;
+            bool acquired = AquireEnemy(player);
+            if (!acquired) return;
             if ((!IsDieing) && SeenPlayer)
             {
                 {
