@@ -74,11 +74,8 @@ namespace RobotRiot
             this.EventHasTriggerd = false;
             this.Velocity = 0;
 
-            int xin = br.ReadInt32();
-            int yin = br.ReadInt32();
-            
-            Position.X = xin;
-            Position.Y = yin;
+            Position.X = br.ReadInt32();
+            Position.Y = br.ReadInt32();
 
             Alive = true;
 
