@@ -119,11 +119,11 @@ namespace RobotRiot
             SHOT_SPEED = 9;
 
             //The X Y for the turret should have already come in
-            int x = (int)(br.ReadInt32());
-            int y = (int)(br.ReadInt32());
+            int x = br.ReadInt32();
+            int y = br.ReadInt32();
 
-            ToggleOffEveryXFrames = (int)(br.ReadInt32());
-            OffDelay = (int)(br.ReadInt32());
+            ToggleOffEveryXFrames = br.ReadInt32();
+            OffDelay = br.ReadInt32();
 
             Position.X = x;
             Position.Y = y;
@@ -149,7 +149,7 @@ namespace RobotRiot
             Bullet3.Alive = false;
 
 
-            this.TurretAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\CeilingTurret", tex, (OdinAnimationSet.AnimationFinishedCallBack)this.AnimationFinished, (OdinAnimationSet.AnimationEventCallBack)this.AnimationEvent);
+            this.TurretAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\CeilingTurret", tex, this.AnimationFinished, this.AnimationEvent);
             this.TurretAnimation.SetAnimation("Idle", true);
             this.ExplosionAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\CircleExplosionBig", tex, null, null);
             this.ExplosionAnimation2 = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\CircleExplosionBig", tex, null, null);
@@ -196,7 +196,7 @@ namespace RobotRiot
                         }
                         else
                         {
-                            t1 = (Tile)map.mapLayers[0].GetCellIndex(x, y);
+                            t1 = map.mapLayers[0].GetCellIndex(x, y);
                         }
 
                         if (CollisionCheckRrequired && t1.walkable != Walkability.Unknown)
@@ -207,8 +207,8 @@ namespace RobotRiot
                             TileRect.Width = 32;
                             TileRect.Height = 32;
 
-                            BulletRect.X = (int)(bullet.Location.X);
-                            BulletRect.Y = (int)(bullet.Location.Y);
+                            BulletRect.X = bullet.Location.X;
+                            BulletRect.Y = bullet.Location.Y;
                             BulletRect.Width = 10;
                             BulletRect.Height = 10;
 
@@ -223,11 +223,11 @@ namespace RobotRiot
                                     // HeightIndex is the column within the tile to sample from the
                                     // height map, taken from whichever side the bullet enters, and
                                     // capped at 31 to stay inside the tile.
-                                    HeightIndex = (int)(Math.Abs((bullet.Location.X + 10) - (x * 32)));
+                                    HeightIndex = Math.Abs((bullet.Location.X + 10) - (x * 32));
                                 }
                                 else
                                 {
-                                    HeightIndex = (int)(Math.Abs((bullet.Location.X - 5) - (x * 32)));
+                                    HeightIndex = Math.Abs((bullet.Location.X - 5) - (x * 32));
                                 }
 
                                 if (HeightIndex >= 32)
@@ -235,7 +235,7 @@ namespace RobotRiot
 
 
                                 // Tile ids start at 1, so the height map row is the id minus one.
-                                int HeightVal = (int)HeightMap[t1.tile_id - 1, HeightIndex];
+                                int HeightVal = HeightMap[t1.tile_id - 1, HeightIndex];
                                 if (HeightVal > 0 && t1.walkable == Walkability.Solid)
                                 {
 
@@ -244,7 +244,7 @@ namespace RobotRiot
                                     // The bullet only explodes once it is more than 25 pixels from
                                     // the surface line taken from the height map, so a glancing
                                     // touch at a slope does not stop it.
-                                    float correctness = ((int)((y * 32) + YPointVal)) - 32;
+                                    float correctness = ((y * 32) + YPointVal) - 32;
                                     if (Math.Abs(bullet.Location.Y - correctness) > 25.0f)
                                     {
                                         bullet.Alive = false;
