@@ -149,10 +149,8 @@ namespace RobotRiot.Tile_Engine
             {
                 BinaryReader reader = new BinaryReader(stream);
 
-                int strLength = 0;
-
                 #region * MAPNAME *
-                strLength = reader.ReadInt32();
+                int strLength = reader.ReadInt32();
                 // Each string is stored as an Int32 byte count followed by the bytes. It is
                 // skipped by moving the stream position instead of being read.
                 reader.BaseStream.Position += strLength;
@@ -283,14 +281,11 @@ namespace RobotRiot.Tile_Engine
                         reader.BaseStream.Position += plat_strLength;
 
                         plat_strLength = reader.ReadInt32();
-                        char[] filenamechars = new char[plat_strLength];
                         // The texture name is read as characters, not bytes, so its length counts
                         // characters in the reader's encoding, which is UTF-8 by default.
-                        filenamechars = reader.ReadChars(plat_strLength);
+                        char[] filenamechars = reader.ReadChars(plat_strLength);
 
-                        string tmpname = new string(filenamechars);
-
-                        map.Platforms[i].TextureName = tmpname;
+                        map.Platforms[i].TextureName = new string(filenamechars);
 
                         #region * DATA READING *
 
@@ -366,8 +361,7 @@ namespace RobotRiot.Tile_Engine
 
                     cr_strLength = reader.ReadInt32();
 
-                    char[] namechars = new char[cr_strLength];
-                    namechars = reader.ReadChars(cr_strLength);
+                    char[] namechars = reader.ReadChars(cr_strLength);
 
                     // The name is read so that the stream moves past it. Which object gets created
                     // depends only on name_id.
@@ -623,8 +617,7 @@ namespace RobotRiot.Tile_Engine
                 for (int i = 0; i < crate_count; i++)
                 {
                     int cr_strLength = reader.ReadInt32();
-                    char[] namechars = new char[cr_strLength];
-                    namechars = reader.ReadChars(cr_strLength);
+                    char[] namechars = reader.ReadChars(cr_strLength);
 
                     string temp = new string(namechars);
 
