@@ -178,8 +178,8 @@ namespace RobotRiot
             {
                 for (int x = startX; x <= endX; x++)
                 {
-                    Tile t1 = new Tile();
-                    t1.walkable = Walkability.Unknown;
+                    Tile tile = new Tile();
+                    tile.walkable = Walkability.Unknown;
                     bool CollisionCheckRrequired = true;
 
                     // Tiles past the right or bottom edge are skipped, and negative indices are
@@ -196,10 +196,10 @@ namespace RobotRiot
                         }
                         else
                         {
-                            t1 = map.mapLayers[0].GetCellIndex(x, y);
+                            tile = map.mapLayers[0].GetCellIndex(x, y);
                         }
 
-                        if (CollisionCheckRrequired && t1.walkable != Walkability.Unknown)
+                        if (CollisionCheckRrequired && tile.walkable != Walkability.Unknown)
                         {
 
                             TileRect.X = (x << 5);
@@ -235,8 +235,8 @@ namespace RobotRiot
 
 
                                 // Tile ids start at 1, so the height map row is the id minus one.
-                                int HeightVal = HeightMap[t1.tile_id - 1, HeightIndex];
-                                if (HeightVal > 0 && t1.walkable == Walkability.Solid)
+                                int HeightVal = HeightMap[tile.tile_id - 1, HeightIndex];
+                                if (HeightVal > 0 && tile.walkable == Walkability.Solid)
                                 {
 
                                     int YPointVal = 32-HeightVal;
@@ -313,7 +313,7 @@ namespace RobotRiot
         //HANDLES bullets colliding with the player
         public override int HandleBulletPlayerCollision(DRRectangle rect)
         {
-            int state = 0;
+            int damage = 0;
 
             // An explosion on the player is placed at the centre of the player's box, not where
             // the bullet was.
@@ -324,7 +324,7 @@ namespace RobotRiot
                 this.ExplosionLocation.X = (int)(rect.X + rect.Width / 2.0f);
                 this.ExplosionLocation.Y = (int)(rect.Y + rect.Height / 2.0f);
                 // Each hit adds 2, so a frame can return 0, 2, 4 or 6.
-                state += 2;
+                damage += 2;
             }
             if (this.Bullet2.Alive && Collisions.CircleRectangleCollide(this.Bullet2.Location, 5, rect) == true)
             {
@@ -332,7 +332,7 @@ namespace RobotRiot
                 this.ExplosionAnimation2.SetAnimation("Explode", false);
                 this.ExplosionLocation2.X = (int)(rect.X + rect.Width / 2.0f);
                 this.ExplosionLocation2.Y = (int)(rect.Y + rect.Height / 2.0f);
-                state += 2;
+                damage += 2;
             }
             if (this.Bullet3.Alive && Collisions.CircleRectangleCollide(this.Bullet3.Location, 5, rect) == true)
             {
@@ -340,10 +340,10 @@ namespace RobotRiot
                 this.ExplosionAnimation3.SetAnimation("Explode", false);
                 this.ExplosionLocation3.X = (int)(rect.X + rect.Width / 2.0f);
                 this.ExplosionLocation3.Y = (int)(rect.Y + rect.Height / 2.0f);
-                state += 2;
+                damage += 2;
             }
 
-            return state;
+            return damage;
         }
 
         public override void Draw(Camera cam)

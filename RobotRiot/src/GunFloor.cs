@@ -86,21 +86,21 @@ namespace RobotRiot
                     {
                         src = ThemeAtlas.GetSourceRectangle("gun_shot4_right");
                     }
-                    Point velo = Point.Zero;
-                    velo.X = MyShots[i].Location.X - cam.position.X;
-                    velo.Y = MyShots[i].Location.Y - cam.position.Y;
-                    Textures.draw(ThemeAtlas.Texture, velo, src);
+                    Point drawLoc = Point.Zero;
+                    drawLoc.X = MyShots[i].Location.X - cam.position.X;
+                    drawLoc.Y = MyShots[i].Location.Y - cam.position.Y;
+                    Textures.draw(ThemeAtlas.Texture, drawLoc, src);
                 }
 
             }
 
-            Vector2 temp = Vector2.Zero;
-            temp.X = ExplosionLocation.X;
-            temp.Y = ExplosionLocation.Y;
+            Vector2 explosionPos = Vector2.Zero;
+            explosionPos.X = ExplosionLocation.X;
+            explosionPos.Y = ExplosionLocation.Y;
 
             // One shared explosion animation serves all bullets, so a new explosion moves and
             // restarts it.
-            ExplosionAnimation.Animate(cam, temp);
+            ExplosionAnimation.Animate(cam, explosionPos);
         }
 
         public override void Draw(Camera cam)
@@ -199,26 +199,26 @@ namespace RobotRiot
                     cur.walkable = Tile_Engine.Walkability.Unknown;
                     cur.tile_id = -1;
 
-                    bool skipflag = true;
+                    bool valid = true;
 
                     // Tiles past the right or bottom edge are skipped; negative columns or rows
-                    // set skipflag false and are skipped too.
+                    // set valid false and are skipped too.
                     if (n <= MyMap.mapWidth - 1 && m <= MyMap.mapHeight - 1)
                     {
                         if (n < 0)
                         {
-                            skipflag = false;
+                            valid = false;
                         }
                         else if (m < 0 || m > MyMap.mapHeight - 1)
                         {
-                            skipflag = false;
+                            valid = false;
                         }
                         else
                         {
                             cur = MyMap.mapLayers[0].GetCellIndex(n, m);
                         }
 
-                        if (skipflag && (cur.walkable != 0))
+                        if (valid && (cur.walkable != 0))
                         {
                             rect.X = n << 5;
                             rect.Y = m << 5;
@@ -244,18 +244,18 @@ namespace RobotRiot
                                     hit = 31;
                                 }
                                 // tile_id is 1-based here, so a tile id of 0 would index row -1.
-                                int i = Heightmap[cur.tile_id - 1, hit];
+                                int height = Heightmap[cur.tile_id - 1, hit];
 
-                                if (i > 0 && cur.walkable == Walkability.Solid)
+                                if (height > 0 && cur.walkable == Walkability.Solid)
                                 {
-                                    // temp is the top of the solid part of the tile; for row m =
-                                    // 10 and height 8 it is 10*32 + 24 - 32 = 312.
-                                    int mod = 32 - i;
-                                    float temp = m * 32 + mod - 32;
+                                    // surfaceY is the top of the solid part of the tile; for row
+                                    // m = 10 and height 8 it is 10*32 + 24 - 32 = 312.
+                                    int mod = 32 - height;
+                                    float surfaceY = m * 32 + mod - 32;
 
                                     // The bullet only explodes if it is more than 25 pixels above
                                     // or below that surface height.
-                                    if (Math.Abs(bullet.Location.Y - temp) > 25f)
+                                    if (Math.Abs(bullet.Location.Y - surfaceY) > 25f)
                                     {
                                         ExplosionLocation.X = bullet.Location.X;
                                         if (bullet.Velocity.X > 0)

@@ -365,7 +365,7 @@ namespace RobotRiot.Tile_Engine
 
                     // The name is read so that the stream moves past it. Which object gets created
                     // depends only on name_id.
-                    string temp = new string(namechars);
+                    string name = new string(namechars);
 
                     reader.BaseStream.Position += 16; 
 
@@ -619,71 +619,71 @@ namespace RobotRiot.Tile_Engine
                     int cr_strLength = reader.ReadInt32();
                     char[] namechars = reader.ReadChars(cr_strLength);
 
-                    string temp = new string(namechars);
+                    string name = new string(namechars);
 
                     // The names are compared exactly, including case and spaces, as in "Msg
                     // Terminal" and "Twirling Platform".
-                    if (temp == "AntiGravGenerator")
+                    if (name == "AntiGravGenerator")
                     {
                         GravityElevator elevator = new GravityElevator(sheet, reader);
                         map.Creatures.Add(elevator);
                     }
-                    else if (temp == "PulseBarrier")
+                    else if (name == "PulseBarrier")
                     {
                         PulseBarrier barrier = new PulseBarrier(sheet, reader);
                         map.Creatures.Add(barrier);
                     }
-                    else if (temp == "Msg Terminal")
+                    else if (name == "Msg Terminal")
                     {
                         MsgTerminal terminal = new MsgTerminal(sheet, reader);
                         map.Creatures.Add(terminal);
                     }               
-                    else if(temp == "CeilingTurret")
+                    else if(name == "CeilingTurret")
                     {
                         CeilingTurret turret = new CeilingTurret(sheet, reader);
                         map.Creatures.Add(turret);
                     }
-                    else if(temp == "FlyingPlatform")
+                    else if(name == "FlyingPlatform")
                     {
                         FlyingPlatform platform = new FlyingPlatform(sheet, reader);
                         map.Creatures.Add(platform);
                     }
-                    else if (temp == "Mine")
+                    else if (name == "Mine")
                     {
                         Mine mine = new Mine(sheet, reader);
                         map.Creatures.Add(mine);
                     }
-                    else if (temp == "Stomper")
+                    else if (name == "Stomper")
                     {
                         Stomper stomper = new Stomper(sheet, reader);
                         map.Creatures.Add(stomper);
                     }
-                    else if (temp == "RP")
+                    else if (name == "RP")
                     {
                         RotatingPlatform rp = new RotatingPlatform(sheet, reader);
                         map.Creatures.Add(rp);
                     }
-                    else if (temp == "WallGun")
+                    else if (name == "WallGun")
                     {
                         PurpleWallGun wallgun = new PurpleWallGun(sheet, reader);
                         map.Creatures.Add(wallgun);
                     }
-                    else if (temp == "PurplePlatformBig")
+                    else if (name == "PurplePlatformBig")
                     {
                         PurplePlatformBig ppb = new PurplePlatformBig(sheet, reader);
                         map.Creatures.Add(ppb);
                     }
-                    else if (temp == "PurplePlatformSmall")
+                    else if (name == "PurplePlatformSmall")
                     {
                         PurplePlatformSmall pps = new PurplePlatformSmall(sheet, reader);
                         map.Creatures.Add(pps);
                     }
-                    else if (temp == "ConveyorBelt")
+                    else if (name == "ConveyorBelt")
                     {
                         ConveyorBelt convey = new ConveyorBelt(sheet, reader);
                         map.Creatures.Add(convey);
                     }
-                    else if (temp == "Twirling Platform")
+                    else if (name == "Twirling Platform")
                     {
                         // One record expands into several platforms placed side by side, each 32
                         // pixels to the right of the previous one. For example, X=0, MaxHeight=10,
