@@ -181,19 +181,19 @@ namespace RobotRiot
                 }
             }
 
-            // Tile columns m1 to m2 and rows n1 to n2 under the 36 by 6 bullet, with 32-pixel
-            // tiles; the loop names below are swapped, m runs over rows and n over columns.
-            int m1 = bullet.Location.X / 32;
-            int m2 = (bullet.Location.X + 36) / 32;
+            // Tile columns tileX1 to tileX2 and rows tileY1 to tileY2 under the 36 by 6 bullet,
+            // with 32-pixel tiles; m runs over rows and n over columns.
+            int tileX1 = bullet.Location.X / 32;
+            int tileX2 = (bullet.Location.X + 36) / 32;
 
-            int n1 = bullet.Location.Y / 32;
-            int n2 = (bullet.Location.Y + 6) / 32;
+            int tileY1 = bullet.Location.Y / 32;
+            int tileY2 = (bullet.Location.Y + 6) / 32;
 
             int hit = 0;
             DRRectangle rect = DRRectangle.Empty;
-            for (int m = n1; m <= n2; m++)
+            for (int m = tileY1; m <= tileY2; m++)
             {
-                for (int n = m1; n <= m2; n++)
+                for (int n = tileX1; n <= tileX2; n++)
                 {
                     Tile cur = new Tile();
                     cur.walkable = Tile_Engine.Walkability.Unknown;
