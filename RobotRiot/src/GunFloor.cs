@@ -218,7 +218,7 @@ namespace RobotRiot
                             cur = MyMap.mapLayers[0].GetCellIndex(n, m);
                         }
 
-                        if (valid && (cur.walkable != 0))
+                        if (valid && (cur.walkable != Walkability.Unknown))
                         {
                             rect.X = n << 5;
                             rect.Y = m << 5;
