@@ -44,7 +44,7 @@ namespace RobotRiot
             this.IsShowingMsg = false;
             this.RemoveMessage = false;
 
-            this.CheckPointAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\CheckPoint", tex, (OdinAnimationSet.AnimationFinishedCallBack)this.AnimationFinished, null);
+            this.CheckPointAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\CheckPoint", tex, this.AnimationFinished, null);
 
             this.Alive = true;
 

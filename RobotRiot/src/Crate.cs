@@ -98,7 +98,7 @@ namespace RobotRiot
                     {
                         // The crate below is treated as its 32x32 body, starting 8 under the top
                         // of its box.
-                        DRRectangle Rect = new DRRectangle((float)c.CollisionRect.X, (float)c.CollisionRect.Y + 8f, 32, 32);
+                        DRRectangle Rect = new DRRectangle(c.CollisionRect.X, c.CollisionRect.Y + 8f, 32, 32);
                         depth = RobotRiot.Misc.Collisions.GetIntersectionDepth(this.CollisionRect, Rect);
                         // Lands on top only if last frame's bottom was no lower than 20 below the
                         // other crate's top; deeper overlaps are taken as side contact and
@@ -140,7 +140,7 @@ namespace RobotRiot
 
                         // Cells outside the map are skipped; GetCellIndex is only called for
                         // in-range indexes.
-                        if (r <= (int)map.mapWidth - 1 && i <= map.mapHeight - 1)
+                        if (r <= map.mapWidth - 1 && i <= map.mapHeight - 1)
                         {
                             if (r < 0)
                                 flag = false;
@@ -160,19 +160,19 @@ namespace RobotRiot
                                 {
                                     // Probe is a 1-pixel-wide line from 10 to 30 below Position at
                                     // the crate's centre X.
-                                    depth = RobotRiot.Misc.Collisions.GetIntersectionDepth(new DRRectangle((float)(int)Position.X, (float)((int)Position.Y + 10), 1.0f, 20.0f), Rect2);
+                                    depth = RobotRiot.Misc.Collisions.GetIntersectionDepth(new DRRectangle((int)Position.X, (int)Position.Y + 10, 1.0f, 20.0f), Rect2);
                                     if (depth.Y < 0f)
                                     {
                                         // Column inside the tile, capped at 31 so it stays in the
                                         // 32-wide height table. Example: X=100, tile 3 (96):
                                         // column 4.
-                                        indexpos = (int)System.Math.Abs((float)this.Position.X - (float)(r * 32));
+                                        indexpos = (int)System.Math.Abs(this.Position.X - (r * 32));
                                         if (indexpos >= 32)
                                             indexpos = 31;
                                         lasty = i;
                                         // tile_id starts at 1, so 1 is subtracted to index the
                                         // height table.
-                                        heightvaluey2 = (int)heightdata[tile.tile_id - 1, indexpos];
+                                        heightvaluey2 = heightdata[tile.tile_id - 1, indexpos];
                                         // A full-height column may continue into the tile above.
                                         // If that tile is solid with height there, the surface
                                         // moves up one row.
@@ -181,7 +181,7 @@ namespace RobotRiot
                                             tile = map.mapLayers[0].GetCellIndex(r, lasty - 1);
                                             if (tile.tile_id != -1 && tile.walkable == Walkability.Solid)
                                             {
-                                                heightvaluey2 = (int)heightdata[tile.tile_id - 1, indexpos];
+                                                heightvaluey2 = heightdata[tile.tile_id - 1, indexpos];
                                                 if (heightvaluey2 > 0)
                                                     lasty--;
                                                 else

@@ -66,7 +66,7 @@ namespace RobotRiot
 
             // The box runs from -14 to +18 around Position, so it is not centred.
             CollisionRect = new DRRectangle(-14, -14, 32, 32);
-            BotAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Mine", tex, null, null) as OdinAnimationSet;
+            BotAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Mine", tex, null, null);
             // A Distance of 0 marks a stationary mine, which gets the hover animation.
             if (Distance == 0)
             {

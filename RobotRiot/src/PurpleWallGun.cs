@@ -242,7 +242,7 @@ namespace RobotRiot
                                         // column; pixH is its offset from the tile top, so height
                                         // 10 in row 3 gives px = 96 + 22 - 32 = 86.
                                         int pixH = 32 - level2;
-                                        float px = (float)((y * 32) + pixH) - 32;
+                                        float px = ((y * 32) + pixH) - 32;
                                         if (Math.Abs(bullet.Location.Y - px) > 25)
                                         {
                                             bullet.Alive = false;

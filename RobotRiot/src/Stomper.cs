@@ -244,8 +244,8 @@ namespace RobotRiot
         public override void Draw(Camera cam)
         {
             Point loc = Point.Zero;
-            loc.X = (int)CrusherLocation.X - cam.position.X;
-            loc.Y = (int)CrusherLocation.Y - cam.position.Y;
+            loc.X = CrusherLocation.X - cam.position.X;
+            loc.Y = CrusherLocation.Y - cam.position.Y;
 
             DRRectangle src = ThemeAtlas.GetSourceRectangle("crusher");
 
