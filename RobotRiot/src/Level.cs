@@ -110,11 +110,11 @@ namespace RobotRiot
         public ConveyorBelt(SpriteSheet tex, BinaryReader br) : base(tex, Vector2.Zero,Vector2.Zero, 0)
         {
             // Fields are read in file order: X, Y, the tile count, Reverse, Ground, then Speed.
-            int load1 = br.ReadInt32();
-            int load2 = br.ReadInt32();
+            int x = br.ReadInt32();
+            int y = br.ReadInt32();
             PlayerIsOn = false;
-            Position.X = load1;
-            Position.Y = load2;
+            Position.X = x;
+            Position.Y = y;
             ThemeAtlas = tex;
             NumberOfTiles = br.ReadInt32();
             Reverse = br.ReadBoolean();
@@ -156,17 +156,17 @@ namespace RobotRiot
             DRRectangle Source = DRRectangle.Empty;
             DRRectangle Destination = DRRectangle.Empty;
 
-            int i1 = (int)Position.X;
-            int i2 = (int)Position.Y;
+            int x = (int)Position.X;
+            int y = (int)Position.Y;
 
             Source = ThemeAtlas.GetSourceRectangle(Left[Index]);
-            Destination.X = i1 - cam.position.X;
-            Destination.Y = i2 - cam.position.Y;
+            Destination.X = x - cam.position.X;
+            Destination.Y = y - cam.position.Y;
             Destination.Width = Source.Width;
             Destination.Height = Source.Height;
             Textures.draw(ThemeAtlas.Texture, Destination, Source, new Color(255,255,255,255));
 
-            i1 += 32;
+            x += 32;
             Destination.X += 32;
             Source = ThemeAtlas.GetSourceRectangle(Center[Index]);
 
@@ -174,7 +174,7 @@ namespace RobotRiot
             {
                 Textures.draw(ThemeAtlas.Texture, Destination, Source, new Color(255, 255, 255, 255));
                 Destination.X += 32;
-                i1 += 32;
+                x += 32;
             }
 
             Source = ThemeAtlas.GetSourceRectangle(Right[Index]);

@@ -47,11 +47,11 @@ namespace RobotRiot
         {
             // The read order must match the level file layout: X, Y, the two delays, two
             // accelerations, two max speeds, Distance, then the Reverse and Vertical flags.
-            int load1 = br.ReadInt32();
-            int load2 = br.ReadInt32();
+            int x = br.ReadInt32();
+            int y = br.ReadInt32();
             Alive = true;
-            Position.X = load1;
-            Position.Y = load2;
+            Position.X = x;
+            Position.Y = y;
             InitialLocation.X = (int)Position.X;
             InitialLocation.Y = (int)Position.Y;
             Delay1 = br.ReadInt32();
