@@ -123,7 +123,7 @@ namespace RobotRiot
                 int heightvaluey = 0;
                 int lasty = 0;
                 int heightvaluey2 = 0;
-                int lasty3 = 0;
+                int surfacerow = 0;
                 int indexpos = 0;
                 
                 DRRectangle Rect2 = DRRectangle.Empty;
@@ -136,20 +136,20 @@ namespace RobotRiot
 
                         tile.walkable = RobotRiot.Tile_Engine.Walkability.Unknown;
                         tile.tile_id = -1;
-                        bool flag = true;
+                        bool valid = true;
 
                         // Cells outside the map are skipped; GetCellIndex is only called for
                         // in-range indexes.
                         if (r <= map.mapWidth - 1 && i <= map.mapHeight - 1)
                         {
                             if (r < 0)
-                                flag = false;
+                                valid = false;
                             else if (i < 0 || i > map.mapHeight - 1)
-                                flag = false;
+                                valid = false;
                             else
                                 tile = map.mapLayers[0].GetCellIndex(r, i);
 
-                            if (flag && tile.walkable != Walkability.Unknown)
+                            if (valid && tile.walkable != Walkability.Unknown)
                             {
                                 Rect2.X = r << 5;
                                 Rect2.Y = i << 5;
@@ -193,11 +193,11 @@ namespace RobotRiot
                                     if (heightvaluey2 > heightvaluey)
                                     {
                                         // Keeps the tallest surface, preferring the same or a
-                                        // higher row; lasty3 of 0 also counts as "not set yet".
-                                        if (lasty < lasty3 || lasty == lasty3 || lasty3 == 0)
+                                        // higher row; surfacerow of 0 also counts as "not set yet".
+                                        if (lasty < surfacerow || lasty == surfacerow || surfacerow == 0)
                                         {
                                             heightvaluey = heightvaluey2;
-                                            lasty3 = lasty;
+                                            surfacerow = lasty;
                                         }
                                     }
                                 }
@@ -218,9 +218,9 @@ namespace RobotRiot
                     isOnGround = true;
                     // Snaps only if the crate's bottom has passed the surface; a crate still above
                     // it keeps falling but counts as on ground.
-                    if (Position.Y + 16 > (lasty3 * 32) + offset)
+                    if (Position.Y + 16 > (surfacerow * 32) + offset)
                     {
-                        Position.Y = ((lasty3 * 32) - 16) + offset;
+                        Position.Y = ((surfacerow * 32) - 16) + offset;
                         velocity.Y = 0f;
                         isOnGround = true;
                         Collision = true;

@@ -150,71 +150,71 @@ namespace RobotRiot
         public override void DrawForeGround(Camera cam)
         {
             DRRectangle SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorframe_top");
-            DRRectangle rect6 = DRRectangle.Empty;
-            rect6.X = (int)(this.Position.X - cam.position.X);
-            rect6.Y = (int)(this.Position.Y - cam.position.Y);
-            rect6.Width = SourceRectanglechange.Width;
-            rect6.Height = SourceRectanglechange.Height;
-            Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+            DRRectangle destination = DRRectangle.Empty;
+            destination.X = (int)(this.Position.X - cam.position.X);
+            destination.Y = (int)(this.Position.Y - cam.position.Y);
+            destination.Width = SourceRectanglechange.Width;
+            destination.Height = SourceRectanglechange.Height;
+            Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
 
             SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorframe_bottom");
-            rect6.X = (int)(this.Position.X - cam.position.X);
-            rect6.Y = (int)(this.Position.Y + 96 - cam.position.Y);
-            Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+            destination.X = (int)(this.Position.X - cam.position.X);
+            destination.Y = (int)(this.Position.Y + 96 - cam.position.Y);
+            Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
         }
 
         public override void Draw(Camera cam)
         {
             DRRectangle SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorlower");
-            DRRectangle rect6 = DRRectangle.Empty;
+            DRRectangle destination = DRRectangle.Empty;
             // Closed halves meet at Position.Y + 64 and - 18. During a slide each half moves 15
             // units away from there per stage. When fully open nothing is drawn.
             if (this.IsIdle == true)
             {
-                rect6.X = (int)(this.Position.X + 10 - cam.position.X);
-                rect6.Y = (int)(this.Position.Y + 64 - cam.position.Y);
-                rect6.Width = SourceRectanglechange.Width;
-                rect6.Height = SourceRectanglechange.Height;
-                Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+                destination.X = (int)(this.Position.X + 10 - cam.position.X);
+                destination.Y = (int)(this.Position.Y + 64 - cam.position.Y);
+                destination.Width = SourceRectanglechange.Width;
+                destination.Height = SourceRectanglechange.Height;
+                Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
 
                 SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorupper");
-                rect6.X = (int)(this.Position.X + 10 - cam.position.X);
-                rect6.Y = (int)(this.Position.Y - 18 - cam.position.Y);
-                rect6.Width = SourceRectanglechange.Width;
-                rect6.Height = SourceRectanglechange.Height;
-                Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+                destination.X = (int)(this.Position.X + 10 - cam.position.X);
+                destination.Y = (int)(this.Position.Y - 18 - cam.position.Y);
+                destination.Width = SourceRectanglechange.Width;
+                destination.Height = SourceRectanglechange.Height;
+                Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
             }
             else if (this.IsSwitchingOff == true)
             {
                 SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorlower");
-                rect6.X = (int)(this.Position.X + 10 - cam.position.X);
-                rect6.Y = (int)(this.Position.Y + 64 + 15 * this.switchStage - cam.position.Y);
-                rect6.Width = SourceRectanglechange.Width;
-                rect6.Height = SourceRectanglechange.Height;
-                Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+                destination.X = (int)(this.Position.X + 10 - cam.position.X);
+                destination.Y = (int)(this.Position.Y + 64 + 15 * this.switchStage - cam.position.Y);
+                destination.Width = SourceRectanglechange.Width;
+                destination.Height = SourceRectanglechange.Height;
+                Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
 
                 SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorupper");
-                rect6.X = (int)(this.Position.X + 10 - cam.position.X);
-                rect6.Y = (int)(this.Position.Y - 18 - 15 * this.switchStage - cam.position.Y);
-                rect6.Width = SourceRectanglechange.Width;
-                rect6.Height = SourceRectanglechange.Height;
-                Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+                destination.X = (int)(this.Position.X + 10 - cam.position.X);
+                destination.Y = (int)(this.Position.Y - 18 - 15 * this.switchStage - cam.position.Y);
+                destination.Width = SourceRectanglechange.Width;
+                destination.Height = SourceRectanglechange.Height;
+                Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
             }
             else if (this.IsSwitchingOn == true)
             {
                 SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorlower");
-                rect6.X = (int)(this.Position.X + 10 - cam.position.X);
-                rect6.Y = (int)(this.Position.Y + 64 + 15 * this.switchStage - cam.position.Y);
-                rect6.Width = SourceRectanglechange.Width;
-                rect6.Height = SourceRectanglechange.Height;
-                Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+                destination.X = (int)(this.Position.X + 10 - cam.position.X);
+                destination.Y = (int)(this.Position.Y + 64 + 15 * this.switchStage - cam.position.Y);
+                destination.Width = SourceRectanglechange.Width;
+                destination.Height = SourceRectanglechange.Height;
+                Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
 
                 SourceRectanglechange = this.ThemeAtlas.GetSourceRectangle("doorupper");
-                rect6.X = (int)(this.Position.X + 10 - cam.position.X);
-                rect6.Y = (int)(this.Position.Y - 18 - 15 * this.switchStage - cam.position.Y);
-                rect6.Width = SourceRectanglechange.Width;
-                rect6.Height = SourceRectanglechange.Height;
-                Textures.draw(this.ThemeAtlas.Texture, rect6, SourceRectanglechange, new Color(255, 255, 255, 255));
+                destination.X = (int)(this.Position.X + 10 - cam.position.X);
+                destination.Y = (int)(this.Position.Y - 18 - 15 * this.switchStage - cam.position.Y);
+                destination.Width = SourceRectanglechange.Width;
+                destination.Height = SourceRectanglechange.Height;
+                Textures.draw(this.ThemeAtlas.Texture, destination, SourceRectanglechange, new Color(255, 255, 255, 255));
             }
         }
 

@@ -176,7 +176,7 @@ namespace RobotRiot
                 return false;
             }
           
-            bool retval = Collisions.BoundingBoxCheck(rect, myRect);
+            bool touching = Collisions.BoundingBoxCheck(rect, myRect);
             bool haskey = false;
             if (Color == 0)
             {
@@ -201,7 +201,7 @@ namespace RobotRiot
                 }
             }
 
-            if (retval)
+            if (touching)
             {
                 if (haskey)
                 {

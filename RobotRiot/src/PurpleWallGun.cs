@@ -235,13 +235,13 @@ namespace RobotRiot
                                     if (index >= 32) index = 31;
                                     // Height map rows are indexed by tile_id - 1, so tile ids
                                     // start at 1 here.
-                                    int level2 = heightMap[cell.tile_id - 1, index];
-                                    if ((level2 > 0) && (cell.walkable == Walkability.Solid))
+                                    int height = heightMap[cell.tile_id - 1, index];
+                                    if ((height > 0) && (cell.walkable == Walkability.Solid))
                                     {
-                                        // Sloped solid tiles: level2 is the surface height in that
+                                        // Sloped solid tiles: height is the surface height in that
                                         // column; pixH is its offset from the tile top, so height
                                         // 10 in row 3 gives px = 96 + 22 - 32 = 86.
-                                        int pixH = 32 - level2;
+                                        int pixH = 32 - height;
                                         float px = ((y * 32) + pixH) - 32;
                                         if (Math.Abs(bullet.Location.Y - px) > 25)
                                         {
