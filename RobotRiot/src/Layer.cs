@@ -53,14 +53,14 @@ namespace RobotRiot
             float floatscrollx;
 
             if (AutoScroll == false)
-                floatscrollx = (int)((float)cam.position.X * speedx);
+                floatscrollx = (int)(cam.position.X * speedx);
             else
-                floatscrollx = (int)((float)AutoX * speedx);
+                floatscrollx = (int)(AutoX * speedx);
 
             // Keeps only the part of the scroll inside one layer width. With width 640 and scroll
             // 1000: 1000/640 = 1.5625, whole part 1, remainder 0.5625 * -640 = -360.
             int scrollcamposxprocessed = (int)(floatscrollx / layerWidth);
-            floatscrollx = ((float)(floatscrollx / layerWidth) - scrollcamposxprocessed) * (layerWidth * -1);
+            floatscrollx = ((floatscrollx / layerWidth) - scrollcamposxprocessed) * (layerWidth * -1);
 
 
             heightWidth.X = 0;
@@ -68,12 +68,12 @@ namespace RobotRiot
             float floatscrolly;
 
             if(AutoScroll==false)
-                floatscrolly = (int)((float)cam.position.Y * speedy);
+                floatscrolly = (int)(cam.position.Y * speedy);
             else
                 floatscrolly = (int)(0f * speedy);
 
-            int scrollcamposyprocessed = (int)((float)(floatscrolly) / layerHeight);
-            floatscrolly = (((float)(floatscrolly) / (float)(layerHeight )) - scrollcamposyprocessed)* -layerHeight;
+            int scrollcamposyprocessed = (int)(floatscrolly / layerHeight);
+            floatscrolly = ((floatscrolly / layerHeight) - scrollcamposyprocessed)* -layerHeight;
 
 
             // First piece starts at the wrapped offset into the source and runs to the right edge

@@ -166,7 +166,7 @@ namespace RobotRiot
 
                 int center = (int)(Position.X - (width * 0.5) - cam.position.X);
                 DataRegistry.font10x.DrawText(Message,
-                                              new Vector2((float)center, (float)pnl_pos.Y + 26),
+                                              new Vector2(center, (float)pnl_pos.Y + 26),
                                               new Color(255, 255, 255, (int)(byte)(MsgAlpha * 255)));
             }
         }

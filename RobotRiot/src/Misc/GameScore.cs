@@ -39,7 +39,7 @@ namespace RobotRiot.Misc
             if (GetScore() != targetScore)
             {
                 float mag = targetScore > GetScore() ? 2500 : -2500;
-                float dif = (float)Math.Abs((float)targetScore - GetScore());
+                float dif = Math.Abs((float)targetScore - GetScore());
                 if(dif < Math.Abs(mag))
                 {
                     //close enough
