@@ -22,7 +22,7 @@ namespace RobotRiot
 
         public KeyCode(SpriteSheet tex, Vector2 position, int color) : base(tex, position, Vector2.Zero, 0)
         {
-            KeyAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Keys", tex, null, null) as OdinAnimationSet;
+            KeyAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Keys", tex, null, null);
             Alive = true;
             Color = color;
             if (Color == 0)

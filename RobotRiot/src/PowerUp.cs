@@ -29,7 +29,7 @@ namespace RobotRiot
 
             // The hit box is 16 by 16 and centred on Position, since the offset is half the size.
             CollisionRect = new DRRectangle(-8, -8, 16, 16);
-            PowerUpAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Powerups", tex, null, null) as OdinAnimationSet;
+            PowerUpAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Powerups", tex, null, null);
 
             Alive = true;
             Version = version;

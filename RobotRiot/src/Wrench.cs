@@ -15,7 +15,7 @@ namespace RobotRiot
 
         public Wrench(SpriteSheet tex, Vector2 position) : base(tex, position, Vector2.Zero, 0)
         {
-            DiamondAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Wrench", tex, null, null) as OdinAnimationSet;
+            DiamondAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Wrench", tex, null, null);
             Alive = true;
             DiamondAnimation.SetAnimation("Idle", true);
 

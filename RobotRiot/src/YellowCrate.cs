@@ -36,7 +36,7 @@ namespace RobotRiot
             this.Type = type;
 
             this.IsDieing = false;
-            CrateAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Crates", tex, (OdinAnimationSet.AnimationFinishedCallBack)this.AnimationFinished, (OdinAnimationSet.AnimationEventCallBack)this.AnimationEvent);
+            CrateAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Crates", tex, this.AnimationFinished, this.AnimationEvent);
 
             // Type picks one of five colour variants; any value outside 0 to 4 leaves no animation
             // set.
