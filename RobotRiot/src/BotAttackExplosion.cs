@@ -34,8 +34,7 @@ namespace RobotRiot
                 OdinAnimationSet Explosion = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Explosions", ThemeAtlas, null, null);
                 Explosions.Add(Explosion);
                 NumExplosions += 1;
-                Vector2 v = new Vector2(0, 0);
-                Offsets.Add(v);
+                Offsets.Add(new Vector2(0, 0));
             }
             ExplosionSetIndex = 0;
             ExplosionsAnimating = false;
@@ -69,16 +68,14 @@ namespace RobotRiot
                     // axis, since Next(14) returns 0..13.
                     if (ExplosionSetIndex == 0)
                     {
-                        Vector2 v;
-                        v =  Offsets[ExplosionSetIndex];
+                        Vector2 v = Offsets[ExplosionSetIndex];
                         v.X = CenterLocation.X;
                         v.Y = CenterLocation.Y;
                         Offsets[ExplosionSetIndex] = v;
                     }
                     else
                     {
-                        Vector2 v;
-                        v = Offsets[ExplosionSetIndex];
+                        Vector2 v = Offsets[ExplosionSetIndex];
                         v.X = CenterLocation.X + (-15 + (DataRegistry.Rand.Next(14)));
                         v.Y = CenterLocation.Y + (-15 + (DataRegistry.Rand.Next(14)));
                         Offsets[ExplosionSetIndex] = v;

@@ -46,10 +46,8 @@ namespace RobotRiot
             ThemeAtlas = tex;
 
             int d = br.ReadInt32();
-            char[] chars = new char[d];
-            chars = br.ReadChars(d);
-            string a = new string(chars);
-            Message = (a);
+            char[] chars = br.ReadChars(d);
+            Message = new string(chars);
 
             IsShowingMsg = false;
             RemoveMessage = false;
