@@ -46,7 +46,7 @@ namespace RobotRiot
 
         public void Draw(Camera cam)
         {
-            Point heightWidth = new Point(0, 0);
+            Point drawPos = new Point(0, 0);
             int layerWidth = (int)SheetLocation.Width;
             int layerHeight = (int)SheetLocation.Height;
 
@@ -63,7 +63,7 @@ namespace RobotRiot
             floatscrollx = ((floatscrollx / layerWidth) - scrollcamposxprocessed) * (layerWidth * -1);
 
 
-            heightWidth.X = 0;
+            drawPos.X = 0;
 
             float floatscrolly;
 
@@ -84,16 +84,16 @@ namespace RobotRiot
             ReducedBlit.Y = (int)(SheetLocation.Y + (floatscrolly) * -1); ;
             ReducedBlit.Height = (int)(SheetLocation.Height - Math.Abs(floatscrolly));
 
-            Textures.draw(sheet.Texture, heightWidth, ReducedBlit);
+            Textures.draw(sheet.Texture, drawPos, ReducedBlit);
 
 
             // Second piece starts at the left edge of the source region and fills the space after
             // the first piece. 640 is a fixed total width, not the layer width.
-            heightWidth.X = (int)ReducedBlit.Width;
+            drawPos.X = (int)ReducedBlit.Width;
             ReducedBlit.X = SheetLocation.X;
             ReducedBlit.Width = 640 - ReducedBlit.Width;
 
-            Textures.draw(sheet.Texture, heightWidth, ReducedBlit);
+            Textures.draw(sheet.Texture, drawPos, ReducedBlit);
 
         }
         

@@ -45,8 +45,8 @@ namespace RobotRiot
 
             ThemeAtlas = tex;
 
-            int d = br.ReadInt32();
-            char[] chars = br.ReadChars(d);
+            int charCount = br.ReadInt32();
+            char[] chars = br.ReadChars(charCount);
             Message = new string(chars);
 
             IsShowingMsg = false;

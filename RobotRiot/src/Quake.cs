@@ -23,12 +23,12 @@ namespace RobotRiot
             if (this.val <= 0.0f)
                 return Vector2.Zero;
 
-            Vector2 val = new Vector2();
+            Vector2 shake = new Vector2();
             // Each axis falls between -val and val times 10, so the shake is around the centre.
             // For example val 0.2 gives -2 to 2 pixels.
-            val.X = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) - this.val) * 10;
-            val.Y = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) - this.val) * 10;
-            return val;
+            shake.X = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) - this.val) * 10;
+            shake.Y = (float)((DataRegistry.Rand.NextDouble() * (this.val - -this.val)) - this.val) * 10;
+            return shake;
             
         }
 

@@ -54,11 +54,11 @@ namespace RobotRiot
                     // Only the first CameraEventDestination with the same EventID is used.
                     if (DataRegistry.CurrentTileMap.Creatures[a] is CameraEventDestination)
                     {
-                        CameraEventDestination g = (CameraEventDestination)DataRegistry.CurrentTileMap.Creatures[a];
-                        if (g.EventID == EventID)
+                        CameraEventDestination destination = (CameraEventDestination)DataRegistry.CurrentTileMap.Creatures[a];
+                        if (destination.EventID == EventID)
                         {
-                            DataRegistry.EventDestination.X = (int)g.Position.X;
-                            DataRegistry.EventDestination.Y = (int)g.Position.Y;
+                            DataRegistry.EventDestination.X = (int)destination.Position.X;
+                            DataRegistry.EventDestination.Y = (int)destination.Position.Y;
                             DataRegistry.DoEventScroll = true;
                             DataRegistry.MainCamera.EventCount = 0;
                             DataRegistry.EventScrollDone = false;
