@@ -11,7 +11,7 @@ namespace RobotRiot
     public class PowerCore : Creature
     {
         DRRectangle CollisionRect;
-        OdinAnimationSet BotAnimation;
+        OdinAnimationSet CoreAnimation;
         int Hits;
         bool Destroyed;
 
@@ -24,17 +24,17 @@ namespace RobotRiot
             // Tall hit box, 64x192, centred on Position.
             CollisionRect = new DRRectangle(-32, -96, 64, 192);
             Hits = 5;
-            BotAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\PowerGenerator", tex, null, null);
+            CoreAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\PowerGenerator", tex, null, null);
             this.ThemeAtlas = tex;
             base.Alive = true;
             Destroyed = false;
-            BotAnimation.SetAnimation("idle", true);
+            CoreAnimation.SetAnimation("idle", true);
         }
 
         public override void Draw(Camera cam)
         {
             if (Alive == false) return;
-            BotAnimation.Animate(cam, Position);
+            CoreAnimation.Animate(cam, Position);
         }
 
         public override bool HandlePlayerAttackCollision(DRRectangle rect, bool fresh, float velocity, int dmg)
@@ -54,7 +54,7 @@ namespace RobotRiot
                 {
                     AudioManager.PlayCue("bigexplosion");
                     Destroyed = true;
-                    BotAnimation.SetAnimation("destroyed", true);
+                    CoreAnimation.SetAnimation("destroyed", true);
                     // Sets global state that persists until something else clears it; Reset does
                     // not.
                     DataRegistry.PowerCoreDestroyed = true;
@@ -63,7 +63,7 @@ namespace RobotRiot
                 }
                 else
                 {
-                    BotAnimation.SetTakeHit();
+                    CoreAnimation.SetTakeHit();
                 }
             }
             return val;
@@ -78,7 +78,7 @@ namespace RobotRiot
             {
                 Alive = true;
                 Hits = 5;
-                BotAnimation.SetAnimation("idle", true);
+                CoreAnimation.SetAnimation("idle", true);
                 Destroyed = false;
             }
         }
@@ -86,7 +86,7 @@ namespace RobotRiot
         public override void UpdateCreature(Sprite player)
         {
             if (Alive == false) return;
-            BotAnimation.Update();
+            CoreAnimation.Update();
         }
     }
 }

@@ -11,13 +11,13 @@ namespace RobotRiot
     public class Wrench : Creature
     {
         DRRectangle CollisionRect;
-        OdinAnimationSet DiamondAnimation;
+        OdinAnimationSet WrenchAnimation;
 
         public Wrench(SpriteSheet tex, Vector2 position) : base(tex, position, Vector2.Zero, 0)
         {
-            DiamondAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Wrench", tex, null, null);
+            WrenchAnimation = OdinAnimationSet.LoadAnimationSet("Data\\Animations\\Wrench", tex, null, null);
             Alive = true;
-            DiamondAnimation.SetAnimation("Idle", true);
+            WrenchAnimation.SetAnimation("Idle", true);
 
             CollisionRect = new DRRectangle(-9, -4, 18, 8);
         }
@@ -28,7 +28,7 @@ namespace RobotRiot
             {
                 return;
             }
-            DiamondAnimation.Animate(cam, Position);
+            WrenchAnimation.Animate(cam, Position);
         }
 
         public override bool HandlePlayerCollision(DRRectangle rect)
@@ -72,7 +72,7 @@ namespace RobotRiot
                 return;
             }
 
-            DiamondAnimation.Update();
+            WrenchAnimation.Update();
         }
     }
 }
