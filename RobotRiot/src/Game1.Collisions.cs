@@ -59,7 +59,7 @@ namespace RobotRiot
                         // Two 1 px wide probes, 7 px left and right of centre, start 10 px below
                         // the position. Either foot alone can land the bot, so it can stand on an
                         // edge.
-                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y + 10, 1, (float)botheight), rb.CollisionRect);
+                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y + 10, 1, botheight), rb.CollisionRect);
 
                         // Counts as a landing only if last frame's bottom was no more than 20 px
                         // below the crate top. Deeper overlaps are treated as side contact by the
@@ -76,7 +76,7 @@ namespace RobotRiot
                             JumpCount = 0;
                         }
 
-                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X + 7.0f, Bot.Position.Y + 10, 1, (float)botheight), rb.CollisionRect);
+                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X + 7.0f, Bot.Position.Y + 10, 1, botheight), rb.CollisionRect);
 
                         if (depth2.Y < 0 && (previousBottom <= rb.CollisionRect.Y + 20))
                         {
@@ -132,7 +132,7 @@ namespace RobotRiot
                     if (velocity.Y > 0 || isOnGround)
                     {
                         //Check bottom left of player
-                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y + 10, 1, (float)botheight), cb.CollisionRect);
+                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y + 10, 1, botheight), cb.CollisionRect);
 
                         if (depth2.Y < 0 && (previousBottom <= cb.CollisionRect.Y + 20))
                         {
@@ -158,7 +158,7 @@ namespace RobotRiot
                         }
 
                         //Check bottom right of player
-                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X + 7.0f, Bot.Position.Y + 10, 1, (float)botheight), cb.CollisionRect);
+                        depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X + 7.0f, Bot.Position.Y + 10, 1, botheight), cb.CollisionRect);
 
                         if (depth2.Y < 0 && (previousBottom <= cb.CollisionRect.Y + 20))
                         {
@@ -257,7 +257,7 @@ namespace RobotRiot
                         velocity.Y = 1;
                         // An airborne bot is pushed below the stomper with 5 px to spare and
                         // starts falling.
-                        Bot.Position.Y += (float)depth + 5;
+                        Bot.Position.Y += depth + 5;
                     }
 
                     depth2 = Collisions.GetIntersectionDepth(GetBotRectangle(), st.GetEnemyCollisionRect());
@@ -682,7 +682,7 @@ namespace RobotRiot
                             if (velocity.Y > 0 || isOnGround)
                             {
                                 //Check bottom left of player
-                                depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y + 10, 1, (float)botheight), rec);
+                                depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y + 10, 1, botheight), rec);
 
                                 if (depth2.Y < 0 || depth2.Y > 0)
                                 {
@@ -788,7 +788,7 @@ namespace RobotRiot
                                 }
 
                                 //Check bottom right of player
-                                depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X + 7.0f, Bot.Position.Y + 10, 1, (float)botheight), rec);
+                                depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X + 7.0f, Bot.Position.Y + 10, 1, botheight), rec);
 
                                 if (depth2.Y < 0 || depth2.Y > 0)
                                 {
@@ -945,7 +945,7 @@ namespace RobotRiot
                                 velocity.Y = 0;
                                 // Pushes the bot down out of the ceiling, keeping 11 px of allowed
                                 // overlap, and stops vertical motion.
-                                Bot.Position.Y += (float)depth - 11;
+                                Bot.Position.Y += depth - 11;
                             }
 
                         }
@@ -992,7 +992,7 @@ namespace RobotRiot
 
 
             // Stored for next frame's landing tests, which compare it with each surface top.
-            previousBottom = (float)(Bot.Position.Y + (GetBotRectangle().Height * .5f));
+            previousBottom = (Bot.Position.Y + (GetBotRectangle().Height * .5f));
             return UpdateScores;
         }
 

@@ -155,11 +155,11 @@ namespace RobotRiot
 
                         if (GoingUp == true)
                         {
-                            Bot.Position.Y -= (int)Math.Abs(platformMovey);
+                            Bot.Position.Y -= Math.Abs(platformMovey);
                         }
                         else
                         {
-                            Bot.Position.Y += (int)Math.Abs(platformMovey);
+                            Bot.Position.Y += Math.Abs(platformMovey);
                         }
 
                         // This keeps previousBottom equal to the carried Y, as for the rotating
@@ -222,11 +222,11 @@ namespace RobotRiot
 
                         if (GoingUp == true)
                         {
-                            Bot.Position.Y -= (int)Math.Abs(platformMovey);
+                            Bot.Position.Y -= Math.Abs(platformMovey);
                         }
                         else
                         {
-                            Bot.Position.Y += (int)Math.Abs(platformMovey);
+                            Bot.Position.Y += Math.Abs(platformMovey);
                         }
 
                         previousBottom = Bot.Position.Y;
@@ -285,11 +285,11 @@ namespace RobotRiot
 
                         if (GoingUp == true)
                         {
-                            Bot.Position.Y -= (int)Math.Abs(platformMovey);
+                            Bot.Position.Y -= Math.Abs(platformMovey);
                         }
                         else
                         {
-                            Bot.Position.Y += (int)Math.Abs(platformMovey);
+                            Bot.Position.Y += Math.Abs(platformMovey);
                         }
 
                         previousBottom = Bot.Position.Y;
