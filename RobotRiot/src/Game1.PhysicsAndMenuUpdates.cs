@@ -586,9 +586,7 @@ namespace RobotRiot
 
             // Resolve collision
 
-            bool OnHazard = false;
-
-            OnHazard = HandleCollisions();
+            bool OnHazard = HandleCollisions();
 
 
             // If collisions left Y exactly where it began, the robot hit a floor or ceiling, so

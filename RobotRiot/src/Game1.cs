@@ -186,11 +186,8 @@ namespace RobotRiot
             {
                 System.IO.BinaryReader r = new System.IO.BinaryReader(fs);
 
-                int Width = 0;
-                int Height = 0;
-
-                Width = r.ReadInt32();
-                Height = r.ReadInt32();
+                int Width = r.ReadInt32();
+                int Height = r.ReadInt32();
 
                 // The file stores two Int32 values, width then height, followed by bytes in column
                 // order: all of the y values for x = 0 come first.
