@@ -620,7 +620,7 @@ namespace RobotRiot
                                     PerfectPlay = false;
                                     DataRegistry.HasShieldUp = false;
 
-                                    if (Dir == Right || IdleDir == 3)
+                                    if (Dir == Right || IdleDir == IdleRight)
                                         Anims.SetAnimation("Death Right", false);
                                     else
                                         Anims.SetAnimation("Death Left", false);
@@ -716,7 +716,7 @@ namespace RobotRiot
                                         DataRegistry.HasShieldUp = false;
                                         AudioManager.PlayCue("death");
 
-                                        if (Dir == Right || IdleDir == 3)
+                                        if (Dir == Right || IdleDir == IdleRight)
                                             Anims.SetAnimation("Death Right", false);
                                         else
                                             Anims.SetAnimation("Death Left", false);
@@ -822,7 +822,7 @@ namespace RobotRiot
                                         DataRegistry.HasShieldUp = false;
                                         AudioManager.PlayCue("death");
 
-                                        if (Dir == Right || IdleDir == 3)
+                                        if (Dir == Right || IdleDir == IdleRight)
                                             Anims.SetAnimation("Death Right", false);
                                         else
                                             Anims.SetAnimation("Death Left", false);
@@ -926,7 +926,7 @@ namespace RobotRiot
                                     DataRegistry.HasShieldUp = false;
                                     AudioManager.PlayCue("death");
 
-                                    if (Dir == Right || IdleDir == 3)
+                                    if (Dir == Right || IdleDir == IdleRight)
                                         Anims.SetAnimation("Death Right", false);
                                     else
                                         Anims.SetAnimation("Death Left", false);
@@ -1069,8 +1069,8 @@ namespace RobotRiot
             deathcount++;
 
 
-            IdleDir = 3;
-            Dir = 1;
+            IdleDir = IdleRight;
+            Dir = Right;
             Turning = false;
 
             // Creatures are reset before the bot is placed, so nothing reacts to the old position.

@@ -423,7 +423,7 @@ namespace RobotRiot
                 // robot backwards, away from its facing.
                 if (IsAttacking && isOnGround && !DataRegistry.RecoilUpgrade && !DataRegistry.HasBeamCannon && !IsRebounding)
                 {
-                    if (Dir == 1 || IdleDir == 3)
+                    if (Dir == Right || IdleDir == IdleRight)
                     {
 
 
