@@ -528,7 +528,7 @@ namespace RobotRiot
             int HighestFoundY = 0;
 
             // The foot probes below use this as their height.
-            botheight = MenuIntro;
+            botheight = 15;
 
             //down tile collision calcs
             DRRectangle rec = DRRectangle.Empty;
@@ -569,12 +569,11 @@ namespace RobotRiot
                             rec.X = ttx1 * 32;
                             rec.Y = tty1 * 32;
 
-                            // The side probe is 5 px tall on the ground and MenuHighScoresScreen
-                            // px tall in the air.
+                            // The side probe is 5 px tall on the ground and 10 px tall in the air.
                             int maxToCheck = 5;
 
                             if (!isOnGround)
-                                maxToCheck = MenuHighScoresScreen;
+                                maxToCheck = 10;
 
                             // Body probe 39 px wide, centred on the bot, starting 2 px above its
                             // position.

@@ -602,9 +602,9 @@ namespace RobotRiot
             }
 
 
-            // Falling below the map bottom, offset by AttackRight, kills the robot unless the
+            // Falling below the map bottom, offset by 20, kills the robot unless the
             // end-level menu is showing or has been shown.
-            if (Bot.Position.Y > (tileMap.mapHeight * tileMap.tileSize) - AttackRight && !ShowEndLevelMenu && !DidShowEndLevelMenu)
+            if (Bot.Position.Y > (tileMap.mapHeight * tileMap.tileSize) - 20 && !ShowEndLevelMenu && !DidShowEndLevelMenu)
             {
                 isDieing = true;
             }
@@ -1117,7 +1117,7 @@ namespace RobotRiot
             }
 
 
-            for (int i = 0; i < MenuHighScoresScreen; i++)
+            for (int i = 0; i < 10; i++)
             {
                 LevelSelectFrames[i].Update();
             }
