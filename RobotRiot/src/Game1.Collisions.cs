@@ -643,9 +643,9 @@ namespace RobotRiot
                                         h = 31;
                                     // The height map is indexed by tile_id - 1, so a walkable tile
                                     // must have an id of at least 1.
-                                    int ty = DataRegistry.CurrentHeigthMap[toChange.tile_id - 1, h];
+                                    int height = DataRegistry.CurrentHeigthMap[toChange.tile_id - 1, h];
 
-                                    if (ty > 0)
+                                    if (height > 0)
                                     {
                                         if (toChange.walkable == Walkability.Solid || toChange.walkable == Walkability.WallJump)
                                         {
@@ -654,7 +654,7 @@ namespace RobotRiot
                                             // Found is how far below the tile top the surface
                                             // lies. A height of 10 gives a surface 22 px down, so
                                             // newCoord = row * 32 - 10.
-                                            int Found = 32 - ty;
+                                            int Found = 32 - height;
 
                                             float newCoord = tty1 * 32 + Found - 32;
 
@@ -875,13 +875,13 @@ namespace RobotRiot
                             }
 
                             //PlayerWorld Kill Collison
-                            int checkXTemp = 30 ;
+                            int checkYOffset = 30 ;
                             if (IsFlyerLevel)
-                                checkXTemp = 30;
+                                checkYOffset = 30;
 
                             // Head probe, 7 x 20 px, starting 30 px above the position. Overlap
                             // deeper than 11 px counts as hitting a ceiling.
-                            depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y - checkXTemp, 7, 20), rec);
+                            depth2 = Collisions.GetIntersectionDepth(new DRRectangle(Bot.Position.X - 7.0f, Bot.Position.Y - checkYOffset, 7, 20), rec);
 
                             if (depth2.Y > 11)
                             {

@@ -734,7 +734,7 @@ namespace RobotRiot
                 return;
             }
 
-            DRRectangle ismShipRec = DRRectangle.Empty;
+            DRRectangle shipRec = DRRectangle.Empty;
 
             if (ShipSelectMenuChange == false)
             {
@@ -767,15 +767,15 @@ namespace RobotRiot
 
                 if (ShipSelectPage == 0)
                 {
-                    ismShipRec = new DRRectangle(138, 45, 217, 85);
+                    shipRec = new DRRectangle(138, 45, 217, 85);
                 }
                 else if (ShipSelectPage == 1)
                 {
-                    ismShipRec = new DRRectangle(41, 45, 403, 60);
+                    shipRec = new DRRectangle(41, 45, 403, 60);
                 }
                 else if (ShipSelectPage == 2)
                 {
-                    ismShipRec = new DRRectangle(41, 45, 400, 60);
+                    shipRec = new DRRectangle(41, 45, 400, 60);
                 }
 
 
