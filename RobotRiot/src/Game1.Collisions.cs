@@ -511,13 +511,13 @@ namespace RobotRiot
             }
             //Everything below here is ground collision.
 
-            int ttx1Min = (int)(Bot.Position.X - 32.0f) / 32;
+            int tileXMin = (int)(Bot.Position.X - 32.0f) / 32;
             // Scans the 3x3 block of tiles around the bot's cell. The cast applies before the
             // division, and integer division truncates toward zero: X = 100 gives columns 68/32 =
             // 2 through 132/32 = 4, and X = 20 gives column -12/32 = 0.
-            int ttx1Max = (int)(Bot.Position.X + 32.0f) / 32;
-            int tty1Min = (int)(Bot.Position.Y - 32.0f) / 32;
-            int tty1Max = (int)(Bot.Position.Y + 32.0f) / 32;
+            int tileXMax = (int)(Bot.Position.X + 32.0f) / 32;
+            int tileYMin = (int)(Bot.Position.Y - 32.0f) / 32;
+            int tileYMax = (int)(Bot.Position.Y + 32.0f) / 32;
 
             int h = 0;
 
@@ -540,9 +540,9 @@ namespace RobotRiot
             // each one.
             Tile toChange = new Tile();
 
-            for (int tty1 = tty1Min; tty1 <= tty1Max; tty1++)
+            for (int tileY = tileYMin; tileY <= tileYMax; tileY++)
             {
-                for (int ttx1 = ttx1Min; ttx1 <= ttx1Max; ttx1++)
+                for (int tileX = tileXMin; tileX <= tileXMax; tileX++)
                 {
                     toChange.walkable = Walkability.Unknown;
                     toChange.tile_id = -1;
@@ -550,15 +550,15 @@ namespace RobotRiot
 
                     // Cells past the right or bottom edge are skipped entirely. Cells with
                     // negative indices are marked not ok and never looked up.
-                    if (ttx1 <= tileMap.mapWidth - 1 && tty1 <= tileMap.mapHeight - 1)
+                    if (tileX <= tileMap.mapWidth - 1 && tileY <= tileMap.mapHeight - 1)
                     {
 
-                        if (ttx1 < 0)
+                        if (tileX < 0)
                             ok = false;
-                        else if (tty1 < 0 || tty1 > tileMap.mapHeight - 1)
+                        else if (tileY < 0 || tileY > tileMap.mapHeight - 1)
                             ok = false;
                         else
-                            toChange = tileMap.mapLayers[0].GetCellIndex(ttx1, tty1);
+                            toChange = tileMap.mapLayers[0].GetCellIndex(tileX, tileY);
 
                         if (ok)
                         {
@@ -566,8 +566,8 @@ namespace RobotRiot
                             if (toChange.walkable == 0)
                                 continue;
 
-                            rec.X = ttx1 * 32;
-                            rec.Y = tty1 * 32;
+                            rec.X = tileX * 32;
+                            rec.Y = tileY * 32;
 
                             // The side probe is 5 px tall on the ground and 10 px tall in the air.
                             int maxToCheck = 5;
@@ -583,7 +583,7 @@ namespace RobotRiot
                             {
                                 if (toChange.walkable == Walkability.Kill && !PlayerInvunerable)
                                 {
-                                    velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
+                                    velocity.X = Math.Sign(Bot.Position.X - (tileX * 32 + 16)) * 2;
                                     velocity.Y = -4;
                                     IsRebounding = true;
                                     ReboundFrameCount = 0;
@@ -635,9 +635,9 @@ namespace RobotRiot
                                     // depth gives |81 + 39 - 96| = 24. Values of 32 or more are
                                     // clamped to 31 to stay in the height map.
                                     if (depth2.X < 0)
-                                        h = (int)(Math.Abs((Bot.Position.X - 19.0f) + 39 - ttx1 * 32));
+                                        h = (int)(Math.Abs((Bot.Position.X - 19.0f) + 39 - tileX * 32));
                                     else
-                                        h = (int)(Math.Abs((Bot.Position.X - 19.0f) - ttx1 * 32));
+                                        h = (int)(Math.Abs((Bot.Position.X - 19.0f) - tileX * 32));
 
                                     if (h >= 32)
                                         h = 31;
@@ -656,7 +656,7 @@ namespace RobotRiot
                                             // newCoord = row * 32 - 10.
                                             int Found = 32 - height;
 
-                                            float newCoord = tty1 * 32 + Found - 32;
+                                            float newCoord = tileY * 32 + Found - 32;
 
                                             // Surfaces within 25 px of the bot's Y are slopes or
                                             // steps that the ground pass climbs. Only larger
@@ -688,7 +688,7 @@ namespace RobotRiot
 
                                     if (toChange.walkable == Walkability.Kill && !IsFlyerLevel && !PlayerInvunerable)
                                     {
-                                        velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
+                                        velocity.X = Math.Sign(Bot.Position.X - (tileX * 32 + 16)) * 2;
                                         velocity.Y = -4;
                                         IsRebounding = true;
                                         ReboundFrameCount = 0;
@@ -728,13 +728,13 @@ namespace RobotRiot
                                     {
                                         // Height-map column under the left foot probe, with the
                                         // same clamp to 31.
-                                        h = (int)(Math.Abs(Bot.Position.X - 7.0f - ttx1 * 32));
+                                        h = (int)(Math.Abs(Bot.Position.X - 7.0f - tileX * 32));
 
                                         if (h >= 32)
                                             h = 31;
 
 
-                                        FoundY = tty1;
+                                        FoundY = tileY;
 
                                         TempHeight = DataRegistry.CurrentHeigthMap[toChange.tile_id - 1, h];
 
@@ -744,7 +744,7 @@ namespace RobotRiot
                                         if (TempHeight == 32)
                                         {
                                             //Project up
-                                            toChange = tileMap.mapLayers[0].GetCellIndex(ttx1, FoundY - 1);
+                                            toChange = tileMap.mapLayers[0].GetCellIndex(tileX, FoundY - 1);
 
                                             if (toChange.tile_id != -1)
                                             {
@@ -777,13 +777,13 @@ namespace RobotRiot
 
                                 // Reloads the cell, because the project-up step may have replaced
                                 // toChange with the tile above.
-                                if (ttx1 < 0 || ttx1 > tileMap.mapWidth - 1)
+                                if (tileX < 0 || tileX > tileMap.mapWidth - 1)
                                     toChange.walkable = Walkability.Solid;
-                                else if (tty1 < 0 || tty1 > tileMap.mapHeight - 1)
+                                else if (tileY < 0 || tileY > tileMap.mapHeight - 1)
                                     toChange.walkable = Walkability.Solid;
                                 else
                                 {
-                                    toChange = tileMap.mapLayers[0].GetCellIndex(ttx1, tty1);
+                                    toChange = tileMap.mapLayers[0].GetCellIndex(tileX, tileY);
                                 }
 
                                 //Check bottom right of player
@@ -793,7 +793,7 @@ namespace RobotRiot
                                 {
                                     if (toChange.walkable == Walkability.Kill && !IsFlyerLevel && !PlayerInvunerable)
                                     {
-                                        velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
+                                        velocity.X = Math.Sign(Bot.Position.X - (tileX * 32 + 16)) * 2;
                                         velocity.Y = -4;
                                         IsRebounding = true;
                                         ReboundFrameCount = 0;
@@ -831,20 +831,20 @@ namespace RobotRiot
                                         break;
                                     }
                                     {
-                                        h = (int)(Math.Abs(Bot.Position.X + 7.0f - ttx1 * 32));
+                                        h = (int)(Math.Abs(Bot.Position.X + 7.0f - tileX * 32));
 
                                         if (h >= 32)
                                             h = 31;
 
 
-                                        FoundY = tty1;
+                                        FoundY = tileY;
 
                                         TempHeight = DataRegistry.CurrentHeigthMap[toChange.tile_id - 1, h];
 
                                         if (TempHeight == 32)
                                         {
                                             //Project up
-                                            toChange = tileMap.mapLayers[0].GetCellIndex(ttx1, FoundY - 1);
+                                            toChange = tileMap.mapLayers[0].GetCellIndex(tileX, FoundY - 1);
 
                                             if (toChange.tile_id != -1)
                                             {
@@ -899,7 +899,7 @@ namespace RobotRiot
                                 }
                                 if (toChange.walkable == Walkability.Kill && !IsFlyerLevel && !PlayerInvunerable)
                                 {
-                                    velocity.X = Math.Sign(Bot.Position.X - (ttx1 * 32 + 16)) * 2;
+                                    velocity.X = Math.Sign(Bot.Position.X - (tileX * 32 + 16)) * 2;
                                     velocity.Y = -4;
                                     IsRebounding = true;
                                     ReboundFrameCount = 0;
