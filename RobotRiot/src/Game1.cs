@@ -36,7 +36,7 @@ namespace RobotRiot
         private int JumpCount = 0;
         private float JumpVelocity = -6.5f;
 
-        private int GameState = 1;
+        private int GameState = MenuCompanySplash;
         private bool StartLevel = true;
 
         private Sprite Bot = null;
