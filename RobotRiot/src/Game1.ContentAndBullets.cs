@@ -59,17 +59,16 @@ namespace RobotRiot
             // Each arrow gets its own set so the two can animate independently.
             LeftMenuArrow = OdinAnimationSet.LoadAnimationSet(@"Data\Animations\Menu_Arrows", MenuAtlas, ArrowMenuAnimFinished);
 
-            // One level-select frame is created per slot. The count comes from
-            // MenuHighScoresScreen.
-            for (int i = 0; i < MenuHighScoresScreen; i++)
+            // One level-select frame is created per slot, ten in all.
+            for (int i = 0; i < 10; i++)
             {
                 OdinAnimationSet LevelFrame = OdinAnimationSet.LoadAnimationSet(@"Data\Animations\LevelSelectFrame", MenuAtlas, null, LevelFrameEvent);
                 LevelSelectFrames.Add(LevelFrame);
             }
 
-            // The shot pool is filled once here, with a size taken from MenuIntro. FireBullet
-            // reuses entries from it and never allocates new ones.
-            for (int i = 0; i < MenuIntro; i++)
+            // The shot pool of 15 is filled once here. FireBullet reuses entries from it and
+            // never allocates new ones.
+            for (int i = 0; i < 15; i++)
             {
                 GenericBullet bullet = new GenericBullet();
                 bullet.ShotAnimation = OdinAnimationSet.LoadAnimationSet(@"Data\Animations\botshot", ThemeAtlas);
@@ -93,8 +92,8 @@ namespace RobotRiot
 
             Bot = new Sprite(ThemeAtlas, new Vector2(200f, 64f), new Vector2(0f, 0f), 0);
 
-            // The impact explosions are pooled in advance, with the count taken from AttackRight.
-            for (int i = 0; i < AttackRight; ++i)
+            // The 20 impact explosions are pooled in advance.
+            for (int i = 0; i < 20; ++i)
             {
                 BotAttackExplosion explosion = new BotAttackExplosion(ThemeAtlas);
                 BotAttackExplosions.Add(explosion);
@@ -219,7 +218,7 @@ namespace RobotRiot
             // These are the tile columns and rows covered by the shot's leading area. At 32-pixel
             // tiles, x = 70 falls in column 2 and y = 37 in row 1.
             int xLoc = bullet.Location.X / 32;
-            int xLoc2 = (bullet.Location.X + AttackLeftAir) / 32;
+            int xLoc2 = (bullet.Location.X + 23) / 32;
             int yLoc = bullet.Location.Y / 32;
             int yLoc2 = (bullet.Location.Y + 5) / 32;
             int relX = 0;
@@ -315,7 +314,7 @@ namespace RobotRiot
                                             if (AttackedRight)
                                                 BeamExplosionLocation.X += 25;
                                             else
-                                                BeamExplosionLocation.X -= MenuEnterScore;
+                                                BeamExplosionLocation.X -= 12;
 
                                             BeamExplosionLocation.Y = bullet.Location.Y;
 

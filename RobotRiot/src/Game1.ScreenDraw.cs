@@ -667,8 +667,7 @@ namespace RobotRiot
             Textures.draw(MenuAtlas.Texture, new Point(120, 280), rect);
             DataRegistry.font8x.DrawText("Launch", new Vector2(150, 289), new Color(255, 255, 255, 255));
             rect = this.MenuAtlas.GetSourceRectangle("bbutton");
-            // The back button's x position comes from MenuHighScoresScreen.
-            Textures.draw(MenuAtlas.Texture, new Point(MenuHighScoresScreen, 280), rect);
+            Textures.draw(MenuAtlas.Texture, new Point(10, 280), rect);
             DataRegistry.font8x.DrawText("Back", new Vector2(40, 289), new Color(255, 255, 255, 255));
 
         }

@@ -630,12 +630,12 @@ namespace RobotRiot
                 else
                 {
 
-                    if (cam.EventCount < MenuIntro)
+                    if (cam.EventCount < 15)
                         cam.LockToEventTarget(new Vector2(DataRegistry.EventDestination.X, DataRegistry.EventDestination.Y), ScreenW, ScreenH);
 
-                    if (cam.EventCount >= MenuHighScoresScreen)
+                    if (cam.EventCount >= 10)
                         DataRegistry.EventScrollDone = true;
-                    if (cam.EventCount >= MenuIntro)
+                    if (cam.EventCount >= 15)
                         cam.LockToEventTarget(new Vector2(cam.oldposition.X + ScreenW / 2, cam.oldposition.Y + ScreenH / 2), ScreenW, ScreenH);
                     // When the event scroll ends, the camera goes back to the position saved
                     // before the scroll.
