@@ -72,7 +72,7 @@ namespace RobotRiot.Tests
 
         /// <summary>
         /// Runs frames until the game is in the state and its screen transition has played out:
-        /// a new transition, and so each menu's next step, waits for that (Game1.cs:517).
+        /// a new transition, and so each menu's next step, waits for that (Game1.cs:514).
         /// </summary>
         public bool Reach(int state, int maxFrames)
         {

@@ -32,7 +32,7 @@ namespace RobotRiot.Tests
                 TileMap map = ShippedLevels.Load(level, "Tiles_Green", "ThemeGreen");
                 PowerCore core = map.Creatures.OfType<PowerCore>().Single();
                 // A bot standing on the floor left of the core has Y = surface - 25 and fires
-                // from Y + 4 (Game1.Collisions.cs:969-976, Game1.ContentAndBullets.cs:164).
+                // from Y + 4 (Game1.Collisions.cs:968-975, Game1.ContentAndBullets.cs:163).
                 // The 7x3 shot is tested where it has just entered the core's 64-px-wide box.
                 int shotY = ShippedLevels.SurfaceBelow(map, new Vector2(core.Position.X - 64, core.Position.Y)) - 21;
                 DRRectangle shot = new DRRectangle((int)core.Position.X - 30, shotY, 7, 3);

@@ -221,7 +221,7 @@ namespace RobotRiot.Tests
             PowerCore core = Map.Creatures.OfType<PowerCore>().Single();
             fixture.Bot.Position = new Vector2(core.Position.X - 64, core.Position.Y);
             // The camera catches up with the moved bot 10 px a frame; a shot off the screen is
-            // dropped (Game1.ContentAndBullets.cs:355).
+            // dropped (Game1.ContentAndBullets.cs:354).
             Assert.True(fixture.Until(() => core.Position.X - DataRegistry.MainCamera.position.X < 400, 400));
             Assert.True(fixture.Get<bool>("isOnGround"));
             for (int shot = 0; shot < 10 && !DataRegistry.PowerCoreDestroyed; shot++)

@@ -46,7 +46,7 @@ namespace RobotRiot.Tests
             locker.HandlePlayerCollision(new DRRectangle(505 - 15, (int)bot.Position.Y - 25, 30, 50));
             Assert.True(DataRegistry.CameraLock);
             // The locked screen holds the boss's hard-coded advance range 545..883 and crosshair
-            // range 533..902 (PurpleBoss.cs:991-1091); the bot is held inside it (Game1.PhysicsAndMenuUpdates.cs:637-651).
+            // range 533..902 (PurpleBoss.cs:991-1091); the bot is held inside it (Game1.PhysicsAndMenuUpdates.cs:635-649).
             int lockX = (int)DataRegistry.CameraLockPoint.X;
             Assert.InRange(lockX, 902 - 480, 533);
             Assert.InRange(boss.Position.X, 545, 883);
@@ -58,7 +58,7 @@ namespace RobotRiot.Tests
             Assert.Equal(2, state.GetValue(boss));
             Assert.False(map.EventIsSet(100));
 
-            // A player shot leaves from the bot's Y + 4 (Game1.ContentAndBullets.cs:164).
+            // A player shot leaves from the bot's Y + 4 (Game1.ContentAndBullets.cs:163).
             DRRectangle shot = new DRRectangle((int)boss.Position.X - 25, (int)bot.Position.Y + 4, 7, 3);
             Assert.True(boss.HandlePlayerAttackCollision(shot, true, 14, 50));
             for (int frame = 0; frame < 600 && boss.Alive; frame++)
@@ -96,7 +96,7 @@ namespace RobotRiot.Tests
             Assert.True(door.IsOff);
             Assert.False(door.HandlePlayerAttackCollision(shot, true, 14, 1));
 
-            // A restart resets every creature and takes the keys away (Game1.Collisions.cs:1076-1105).
+            // A restart resets every creature and takes the keys away (Game1.Collisions.cs:1075-1104).
             foreach (Creature creature in map.Creatures)
             {
                 creature.Reset(true);

@@ -141,7 +141,7 @@ namespace RobotRiot.Tests
                 float botY = ShippedLevels.SurfaceBelow(map, start.Position) - 25;
                 Sprite player = new Sprite(null, new Vector2(start.Position.X, botY), Vector2.Zero, 0);
 
-                // Walk the bot right along the floor (box: Game1.cs:218-228) until a locker fires.
+                // Walk the bot right along the floor (box: Game1.cs:215-225) until a locker fires.
                 while (!DataRegistry.CameraLock && player.Position.X < map.mapWidth * 32)
                 {
                     boss.UpdateCreature(player);

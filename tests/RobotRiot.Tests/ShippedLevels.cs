@@ -10,7 +10,7 @@ using Xunit;
 namespace RobotRiot.Tests
 {
     /// <summary>
-    /// Loads a shipped level the way InitLevel does (Game1.cs:575-727): the ship's tile set, its
+    /// Loads a shipped level the way InitLevel does (Game1.cs:572-724): the ship's tile set, its
     /// theme sheet, and the map becomes the current one.
     /// </summary>
     public static class ShippedLevels
