@@ -11,17 +11,17 @@ namespace NorriNex {
 		private static AudioManager               audioManager;
 		private AudioEngine  audioEngine;
 		private SoundBank    soundBank;
-		private WaveBank     waveBank;
 		private WaveBank     musicBank;
+		private WaveBank     waveBank;
 		
-		private AudioManager(Game game, string settingsFile, string waveBankFile, string waveBankFile2, string soundBankFile) :
+		private AudioManager(Game game, string settingsFile, string musicBankFile, string waveBankFile, string soundBankFile) :
 		    base(game) {
 			try {
 				audioEngine = new AudioEngine(settingsFile);
 				// This overload streams the bank from the file, starting at offset 0 with a packet
-				// size of 16. The music bank below is loaded whole.
-				waveBank = new WaveBank(audioEngine, waveBankFile, 0, 16);
-				musicBank = new WaveBank(audioEngine, waveBankFile2);
+				// size of 16. The wave bank below is loaded whole.
+				musicBank = new WaveBank(audioEngine, musicBankFile, 0, 16);
+				waveBank = new WaveBank(audioEngine, waveBankFile);
 				soundBank = new SoundBank(audioEngine, soundBankFile);
 				// update so cues are ready immediately after initialization
 				audioEngine.Update();
@@ -29,7 +29,7 @@ namespace NorriNex {
 			catch( NoAudioHardwareException ) {
 				// no audio device exists (e.g. headless server) so disable play calls
 				audioEngine = null;
-				waveBank = null;
+				musicBank = null;
 				soundBank = null;
 			}
 		}
@@ -39,8 +39,8 @@ namespace NorriNex {
 		/// Calling this again replaces the static instance. With a null game the component is never
 		/// registered, so nothing calls Update and cues do not advance.
 		/// </summary>
-		public static void Initialize(Game game, string settingsFile, string waveBankFile, string waveBankFile2, string soundBankFile) {
-			audioManager = new AudioManager(game, settingsFile, waveBankFile, waveBankFile2, soundBankFile);
+		public static void Initialize(Game game, string settingsFile, string musicBankFile, string waveBankFile, string soundBankFile) {
+			audioManager = new AudioManager(game, settingsFile, musicBankFile, waveBankFile, soundBankFile);
 			if (game != null) {
 				game.Components.Add(audioManager);
 			}
@@ -61,7 +61,7 @@ namespace NorriNex {
 			if( audioManager         == null ||
 			    audioManager.audioEngine == null ||
 			    audioManager.soundBank   == null ||
-			    audioManager.waveBank    == null )
+			    audioManager.musicBank   == null )
 				return null;
 
 			return audioManager.soundBank.GetCue(cueName);
@@ -73,7 +73,7 @@ namespace NorriNex {
 			if( audioManager         == null ||
 			    audioManager.audioEngine == null ||
 			    audioManager.soundBank   == null ||
-			    audioManager.waveBank    == null )
+			    audioManager.musicBank   == null )
 				return;
 
 			audioManager.soundBank.PlayCue(cueName);
@@ -99,13 +99,13 @@ namespace NorriNex {
 						soundBank.Dispose();
 						soundBank = null;
 					}
-					if (waveBank != null) {
-						waveBank.Dispose();
-						waveBank = null;
-					}
 					if (musicBank != null) {
 						musicBank.Dispose();
 						musicBank = null;
+					}
+					if (waveBank != null) {
+						waveBank.Dispose();
+						waveBank = null;
 					}
 					if (audioEngine != null) {
 						audioEngine.Dispose();
