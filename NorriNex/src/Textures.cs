@@ -48,7 +48,7 @@ namespace NorriNex {
 		private static Dictionary<String, Texture2D> textures;
 		private static Dictionary<int, VertexInfo>           vertices;
 		private static Dictionary<int, Texture2D>    textureGlidLookUp;
-		private static VertexInfo[]                          VertexMap2 = new VertexInfo[10];
+		private static VertexInfo[]                          VertexBuckets = new VertexInfo[10];
 		
 		static List<int> _renderOrder = new List<int>();
 		private static RenderOrder RenderQueue = new RenderOrder();
@@ -105,7 +105,7 @@ namespace NorriNex {
 			vertices = new Dictionary<int, VertexInfo>();
 			
 			for ( int i = 0; i < 10; i++ ) {
-				VertexMap2[i] = new VertexInfo();
+				VertexBuckets[i] = new VertexInfo();
 			}
 			
 			batch = DRCore.GetBatch();
@@ -119,9 +119,9 @@ namespace NorriNex {
 			// assembly's default namespace.
 			System.IO.Stream stream = assembly.GetManifestResourceStream("NorriNex.shader360.bin");
 		    BinaryReader br = new BinaryReader(stream);
-			Byte[] romdata= br.ReadBytes((int)br.BaseStream.Length);
+			Byte[] effectCode= br.ReadBytes((int)br.BaseStream.Length);
 			
-		    batchEffect = new Effect(DRCore.GetDevice(),romdata);
+		    batchEffect = new Effect(DRCore.GetDevice(),effectCode);
 		    br.Close();
 		    br.Dispose();
 			stream.Close();
@@ -232,8 +232,8 @@ namespace NorriNex {
 		
 		private static void clearRenderState() {
 			for (int i = 0; i < 10; i++) {
-				VertexMap2[i]._vertexCount=0;
-				VertexMap2[i]._indexCount=0;
+				VertexBuckets[i]._vertexCount=0;
+				VertexBuckets[i]._indexCount=0;
 				RenderQueue.Order[i]=-1;
 			}
 			RenderQueue.CurrentSize=0;
@@ -263,12 +263,12 @@ namespace NorriNex {
 		private static void renderToScreen () {
 			for( int i = 0; i < RenderQueue.CurrentSize; i++ ) {
 				
-				VertexInfo vi = VertexMap2[i];
+				VertexInfo vi = VertexBuckets[i];
 				
 				
-    			DRVertex[] vertices = VertexMap2[i].vertex;
+    			DRVertex[] vertices = VertexBuckets[i].vertex;
     			
-				short[] ptr_ = vi.indices;
+				short[] indices = vi.indices;
 				if ( RenderQueue.Order[i] != LastBoundTexture ) {
 					bindTexture(RenderQueue.Order[i]);
 					LastBoundTexture = RenderQueue.Order[i];
@@ -284,7 +284,7 @@ namespace NorriNex {
 				    vertices,
 				    0,
 				    vi._vertexCount,
-				    ptr_,
+				    indices,
 				    0,
 				    vi._indexCount/3
 				);
@@ -295,8 +295,8 @@ namespace NorriNex {
 			}
 		}
 		
-		private static void addVertex(int glid, float x, float y, float uvx, float uvy, Color color, float solid){
-			ref DRVertex target = ref VertexMap2[glid].vertex[VertexMap2[glid]._vertexCount];
+		private static void addVertex(int bucket, float x, float y, float uvx, float uvy, Color color, float solid){
+			ref DRVertex target = ref VertexBuckets[bucket].vertex[VertexBuckets[bucket]._vertexCount];
     			
     		target = new DRVertex(
 					new Vector3(x, y, 0),
@@ -304,7 +304,7 @@ namespace NorriNex {
         			new Vector2(uvx, uvy),
         			new Vector2(solid, 0));
     			
-    		VertexMap2[glid]._vertexCount++;
+    		VertexBuckets[bucket]._vertexCount++;
 			
 		}
 		
@@ -316,9 +316,9 @@ namespace NorriNex {
 		public static void draw(Texture2D texture, DRRectangle destination, DRRectangle source, Color color,
 		                 float rotation, float scale, bool flipX_, bool flipY_, bool solid) {
 		
-		    float s = 0;
+		    float solidValue = 0;
 			if (solid) {
-				s = 1.0f;
+				solidValue = 1.0f;
 			}
 			
 			if (texture.Tag == null) {
@@ -342,14 +342,14 @@ namespace NorriNex {
 			// and throws.
 			if( !found ) {
 				index = RenderQueue.CurrentSize;
-				VertexMap2[ index ]._vertexCount = 0;
+				VertexBuckets[ index ]._vertexCount = 0;
 				RenderQueue.Order[ RenderQueue.CurrentSize ] = glid;
 				RenderQueue.CurrentSize++;
 			}
 			// A full bucket grows, so any number of quads of one texture fits between begin and end.
-			if (VertexMap2[index]._vertexCount + 4 > VertexMap2[index].vertex.Length) {
-				Array.Resize(ref VertexMap2[index].vertex, VertexMap2[index].vertex.Length * 2);
-				Array.Resize(ref VertexMap2[index].indices, VertexMap2[index].indices.Length * 2);
+			if (VertexBuckets[index]._vertexCount + 4 > VertexBuckets[index].vertex.Length) {
+				Array.Resize(ref VertexBuckets[index].vertex, VertexBuckets[index].vertex.Length * 2);
+				Array.Resize(ref VertexBuckets[index].indices, VertexBuckets[index].indices.Length * 2);
 			}
 
 			float[] uv = new float[2];
@@ -377,11 +377,11 @@ namespace NorriNex {
 				float sy = 0.0f;
 				
 				// Example: source X=32, Width=16 on a 128-wide texture gives U from 0.25 to 0.375.
-				sx = (float)((float)source.X / texture.Width);
-				sy = (float)((float)source.Y / texture.Height);
+				sx = source.X / texture.Width;
+				sy = source.Y / texture.Height;
 			    
-				texWidth = (float)((float)(source.X + source.Width) / texture.Width);
-				texHeight = (float)((float)(source.Y + source.Height) / texture.Height);
+				texWidth = (source.X + source.Width) / texture.Width;
+				texHeight = (source.Y + source.Height) / texture.Height;
 				
 
 				// Flipping swaps the UV edges, so the geometry stays the same.
@@ -406,55 +406,55 @@ namespace NorriNex {
 			
 			// rotation & scale is probably expencive, specialcase it.
 			if (rotation != 0 || scale != 1) {
-				// TL TR BR BL, turned and scaled about the destination's centre; i_width is half
-				// its diagonal.
+				// TL TR BR BL, turned and scaled about the destination's centre, each half its
+				// diagonal away.
 				float cx = destination.X + transform.X + destination.Width / 2;
 				float cy = destination.Y + transform.Y + destination.Height / 2;
-				float i_width = (float)Math.Sqrt(destination.Width * destination.Width + destination.Height * destination.Height) / 2 * scale;
-				float adef;
+				float halfDiagonal = (float)Math.Sqrt(destination.Width * destination.Width + destination.Height * destination.Height) / 2 * scale;
+				float angle;
 				
 				// note atan2(sin, cos) = theta
 				
 				// With y down, the corner angle points at BR.
 				float corner = (float)Math.Atan2(destination.Height, destination.Width);
-				adef = rotation + corner;
-				x0 = cx + (float) (Math.Cos(adef) * (i_width))  ;
-				y0 = cy + (float) (Math.Sin(adef) * (i_width))  ;
+				angle = rotation + corner;
+				x0 = cx + (float) (Math.Cos(angle) * (halfDiagonal))  ;
+				y0 = cy + (float) (Math.Sin(angle) * (halfDiagonal))  ;
 
-				adef = rotation + (float)Math.PI - corner;
-				x1 = cx + (float) (Math.Cos(adef) * (i_width)) ;
-				y1 = cy + (float) (Math.Sin(adef) * (i_width)) ;
+				angle = rotation + (float)Math.PI - corner;
+				x1 = cx + (float) (Math.Cos(angle) * (halfDiagonal)) ;
+				y1 = cy + (float) (Math.Sin(angle) * (halfDiagonal)) ;
 
-				adef = rotation + (float)Math.PI + corner;
-				x2 = cx + (float) (Math.Cos(adef) * (i_width)) ;
-				y2 = cy + (float) (Math.Sin(adef) * (i_width))  ;
+				angle = rotation + (float)Math.PI + corner;
+				x2 = cx + (float) (Math.Cos(angle) * (halfDiagonal)) ;
+				y2 = cy + (float) (Math.Sin(angle) * (halfDiagonal))  ;
 
-				adef = rotation - corner;
-				x3 = cx + (float) (Math.Cos(adef) * (i_width));
-				y3 = cy + (float) (Math.Sin(adef) * (i_width));
+				angle = rotation - corner;
+				x3 = cx + (float) (Math.Cos(angle) * (halfDiagonal));
+				y3 = cy + (float) (Math.Sin(angle) * (halfDiagonal));
 				
-				int curIndex = VertexMap2[index]._vertexCount;
-				short[] indices = VertexMap2[index].indices;
+				int curIndex = VertexBuckets[index]._vertexCount;
+				short[] indices = VertexBuckets[index].indices;
 
 					// Two triangles, 0-1-3 and 1-2-3, share the 1-3 diagonal.
-					indices[ VertexMap2[index]._indexCount++ ]	= (short)( curIndex );
+					indices[ VertexBuckets[index]._indexCount++ ]	= (short)( curIndex );
 
-					indices[ VertexMap2[index]._indexCount++ ]	= (short)( curIndex+1 );
+					indices[ VertexBuckets[index]._indexCount++ ]	= (short)( curIndex+1 );
 
-					indices[ VertexMap2[ index ]._indexCount++ ] = (short)( curIndex+3 );
+					indices[ VertexBuckets[ index ]._indexCount++ ] = (short)( curIndex+3 );
 
 					
-					indices[ VertexMap2[index]._indexCount++ ] = (short)( curIndex+1 );
+					indices[ VertexBuckets[index]._indexCount++ ] = (short)( curIndex+1 );
 
-					indices[ VertexMap2[index]._indexCount++ ] = (short)( curIndex+2 );
+					indices[ VertexBuckets[index]._indexCount++ ] = (short)( curIndex+2 );
 
-					indices[ VertexMap2[index]._indexCount++ ] = (short)( curIndex+3 );
+					indices[ VertexBuckets[index]._indexCount++ ] = (short)( curIndex+3 );
 				
 				
-				addVertex(index, x2, y2, uv[0], uv[1], color, s);// TL
-				addVertex(index, x3, y3, uv2[0], uv[1], color, s);// TR
-				addVertex(index, x0, y0, uv2[0], uv2[1], color, s);// BR
-				addVertex(index, x1, y1, uv[0], uv2[1], color, s);// BL
+				addVertex(index, x2, y2, uv[0], uv[1], color, solidValue);// TL
+				addVertex(index, x3, y3, uv2[0], uv[1], color, solidValue);// TR
+				addVertex(index, x0, y0, uv2[0], uv2[1], color, solidValue);// BR
+				addVertex(index, x1, y1, uv[0], uv2[1], color, solidValue);// BL
 				return;
 			}
 
@@ -468,22 +468,22 @@ namespace NorriNex {
 			x2 = x0;
 			y2 = y0 + destination.Height;
 
-			x3 = y0+ destination.Height;
+			y3 = y0+ destination.Height;
 
-			int curIndex_ = VertexMap2[index]._vertexCount;
-				short[] indices_ = VertexMap2[index].indices;
-				indices_[VertexMap2[index]._indexCount++] = (short)curIndex_;
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+1);
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+3);
+			int curIndex_ = VertexBuckets[index]._vertexCount;
+				short[] indices_ = VertexBuckets[index].indices;
+				indices_[VertexBuckets[index]._indexCount++] = (short)curIndex_;
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+1);
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+3);
 				
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+1);
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+2);
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+3);	
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+1);
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+2);
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+3);	
 				
-				addVertex(index, x0, y0, uv[0], uv[1], color, s);
-				addVertex(index, x1, y1, uv2[0], uv[1], color, s);
-				addVertex(index, x1, x3, uv2[0], uv2[1], color, s);
-				addVertex(index, x2, y2, uv[0], uv2[1], color, s);
+				addVertex(index, x0, y0, uv[0], uv[1], color, solidValue);
+				addVertex(index, x1, y1, uv2[0], uv[1], color, solidValue);
+				addVertex(index, x1, y3, uv2[0], uv2[1], color, solidValue);
+				addVertex(index, x2, y2, uv[0], uv2[1], color, solidValue);
 		}
 
 		public static void draw(Texture2D texture, DRRectangle destination) {
@@ -491,19 +491,19 @@ namespace NorriNex {
 		}
 		
 		public static void draw(Texture2D texture, Point dest, DRRectangle src) {
-			draw(texture, new DRRectangle((float)dest.X, (float)dest.Y, (float)src.Width, (float)src.Height), src, new Color(255,255,255,255), 0, 1f, false, false, false);
+			draw(texture, new DRRectangle(dest.X, dest.Y, src.Width, src.Height), src, new Color(255,255,255,255), 0, 1f, false, false, false);
 		}
 		
 		public static void draw(Texture2D texture, Point dest, DRRectangle src, Color color) {
-			draw(texture, new DRRectangle((float)dest.X, (float)dest.Y, (float)src.Width, (float)src.Height), src, color, 0, 1f, false, false, false);
+			draw(texture, new DRRectangle(dest.X, dest.Y, src.Width, src.Height), src, color, 0, 1f, false, false, false);
 		}
 		
 		public static void draw(Texture2D texture, Vector2 dest, DRRectangle src) {
-			draw(texture, new DRRectangle((int)dest.X, (int)dest.Y, (float)src.Width, (float)src.Height), src, new Color(255,255,255,255), 0, 1f, false, false, false);
+			draw(texture, new DRRectangle((int)dest.X, (int)dest.Y, src.Width, src.Height), src, new Color(255,255,255,255), 0, 1f, false, false, false);
 		}
 		
 		public static void draw(Texture2D texture, Vector2 dest, DRRectangle src, Color color) {
-			draw(texture, new DRRectangle((int)dest.X, (int)dest.Y, (float)src.Width, (float)src.Height), src, color, 0, 1f, false, false, false);
+			draw(texture, new DRRectangle((int)dest.X, (int)dest.Y, src.Width, src.Height), src, color, 0, 1f, false, false, false);
 		}
 		
 		public static void draw(Texture2D texture, DRRectangle destination, float rotation, float scale, bool flipX_, bool flipY_) {
@@ -523,7 +523,7 @@ namespace NorriNex {
 		/// tex1.x marks the quad for the shader.
 		/// </summary>
 		public static void fadeScreen(Color color, int width, int height) {
-			float x = 2;
+			float solidValue = 2;
 			int glid = 0xff;
 
 			bool found = false;
@@ -538,24 +538,13 @@ namespace NorriNex {
 			
 			if( !found ) {
 				index = RenderQueue.CurrentSize;
-				VertexMap2[index]._vertexCount = 0;
+				VertexBuckets[index]._vertexCount = 0;
 				RenderQueue.Order[ RenderQueue.CurrentSize ] = glid;
 				RenderQueue.CurrentSize++;
 			}
 
 			float[] uv = new float[2];
 			float[] uv2 = new float[2];
-			{
-				float x_ = 0.0f;
-				float y = 0.0f;
-				float sx = 0.0f;
-				float sy = 0.0f;
-
-				uv[0] = sx;
-				uv[1] = sy;
-				uv2[0] = x_;
-				uv2[1] = y;
-			}
 
 
 			//TL TR BR BL
@@ -570,23 +559,23 @@ namespace NorriNex {
 			x2 = x0;
 			y2 = y0 + height;
 			
-			x3 = y0+ height;
+			y3 = y0+ height;
 			
-			int curIndex_ = VertexMap2[index]._vertexCount;
-			short[] indices_ = VertexMap2[index].indices;
+			int curIndex_ = VertexBuckets[index]._vertexCount;
+			short[] indices_ = VertexBuckets[index].indices;
 
-				indices_[VertexMap2[index]._indexCount++] = (short)curIndex_;
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+1);
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+3);
+				indices_[VertexBuckets[index]._indexCount++] = (short)curIndex_;
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+1);
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+3);
 
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+1);
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+2);
-				indices_[VertexMap2[index]._indexCount++] = (short)(curIndex_+3);
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+1);
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+2);
+				indices_[VertexBuckets[index]._indexCount++] = (short)(curIndex_+3);
 
-			addVertex(index, x0, y0, uv[0], uv[1], color, x);
-			addVertex(index, x1, y1, uv2[0], uv[1], color, x);
-			addVertex(index, x1, x3, uv2[0], uv2[1], color, x);
-			addVertex(index, x2, y2, uv[0], uv2[1], color, x);
+			addVertex(index, x0, y0, uv[0], uv[1], color, solidValue);
+			addVertex(index, x1, y1, uv2[0], uv[1], color, solidValue);
+			addVertex(index, x1, y3, uv2[0], uv2[1], color, solidValue);
+			addVertex(index, x2, y2, uv[0], uv2[1], color, solidValue);
 		}
 	}
 
