@@ -35,8 +35,8 @@ namespace NorriNex
 				public virtual void Init (Point location) {
 						position.X = location.X;
 						position.Y = location.Y;
-						floatposition.X = (float)location.X;
-						floatposition.Y = (float)location.Y;
+						floatposition.X = location.X;
+						floatposition.Y = location.Y;
 				}
 
 				/// <summary>
@@ -82,8 +82,8 @@ namespace NorriNex
 						{
 								position.X = destination.X;
 								position.Y = destination.Y;
-								floatposition.X = (float)destination.X;
-								floatposition.Y = (float)destination.Y;
+								floatposition.X = destination.X;
+								floatposition.Y = destination.Y;
 								return true;
 						}
 
@@ -95,11 +95,11 @@ namespace NorriNex
 						}
 						else
 						{
-								targetSpeed = (32.0f * mag) / 32.0f;
+								targetSpeed = mag;
 						}
 
 						// Caps speed at 32 pixels per call.
-						targetSpeed = (float)Math.Min (targetSpeed, 32.0f);
+						targetSpeed = Math.Min (targetSpeed, 32.0f);
 		
 						Velocity = direction;
 						Velocity.Normalize ();
@@ -155,8 +155,8 @@ namespace NorriNex
 								position.X = (end.X - screenWidth);
 									
 						// Keeps the float position in step so a later event pan starts from here.
-						floatposition.X = (float)position.X;
-						floatposition.Y = (float)position.Y;
+						floatposition.X = position.X;
+						floatposition.Y = position.Y;
 				}
 
 				/// <summary>

@@ -43,18 +43,14 @@ namespace NorriNex
 						{
 								BinaryReader br = new BinaryReader (fileStream);
 								
-								int numGlyphs =0;
-								numGlyphs = br.ReadInt32();
+								int numGlyphs = br.ReadInt32();
 		
 								
 								for (int i = 0; i < numGlyphs; i++) 
 								{
-										int tmp_char = br.ReadInt32();
-										GlyphInfo g;
-										char c;
-
 										// Codes are truncated to 16-bit chars.
-										c = (char) tmp_char;
+										char c = (char) br.ReadInt32();
+										GlyphInfo g;
 					
 										g.pxLocX = br.ReadInt32();
 										g.pxLocY = br.ReadInt32();
@@ -117,8 +113,8 @@ namespace NorriNex
 										// Zero-size glyphs are not drawn but still advance by
 										// their width.
 										if ((g.pxWidth != 0) && (g.pxHeight != 0)) {
-												DRRectangle source = new DRRectangle ((float)g.pxLocX, (float)g.pxLocY, (float)g.pxWidth, (float)g.pxHeight);
-												Textures.draw (fontTexture, new DRRectangle ((int)position.X, (int)position.Y, (float)g.pxWidth, (float)g.pxHeight), source, col, 0f, 1.0f, false, false, false);
+												DRRectangle source = new DRRectangle (g.pxLocX, g.pxLocY, g.pxWidth, g.pxHeight);
+												Textures.draw (fontTexture, new DRRectangle ((int)position.X, (int)position.Y, g.pxWidth, g.pxHeight), source, col, 0f, 1.0f, false, false, false);
 										}
 
 										position.X += g.pxWidth;

@@ -87,20 +87,15 @@ namespace NorriNex
 										// The stored length counts a trailing terminator, which is
 										// dropped; a length of 0 would throw.
 										int len = input.ReadInt32();
-										char[] tmp = new char[len];
-										tmp = input.ReadChars(len);
-										string name = new string(tmp, 0, len-1);
+										char[] nameChars = input.ReadChars(len);
+										string name = new string(nameChars, 0, len-1);
 										// A duplicate name points at the later rectangle.
 										_spriteNames[name] = i;
 										
-										int x = input.ReadInt32();
-										int y = input.ReadInt32();
-										int width = input.ReadInt32();
-										int height = input.ReadInt32();
-										rect.X = x;
-										rect.Y = y;
-										rect.Width = width;
-										rect.Height = height;
+										rect.X = input.ReadInt32();
+										rect.Y = input.ReadInt32();
+										rect.Width = input.ReadInt32();
+										rect.Height = input.ReadInt32();
 										_spriteRectangles.Add(rect);
 								}
 								input.Close();
