@@ -61,15 +61,14 @@ namespace NorriNex {
 				/// </summary>
 				public void Deserialize(BinaryReader br)
 				{
-						int tmp = br.ReadInt32();
-						switch (tmp) 
+						int version = br.ReadInt32();
+						switch (version) 
 						{
 								case 0:
 								{
 										int strlen = br.ReadInt32 ();
 										if (strlen > 0) {
-												char[] str = new char[strlen];
-												str = br.ReadChars (strlen);
+												char[] str = br.ReadChars (strlen);
 												name = new string (str);
 										}
 										else 

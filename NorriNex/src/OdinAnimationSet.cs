@@ -21,7 +21,7 @@ namespace NorriNex
 				private bool HasFinishedPlaying;
 				private bool LoopAnimation;
 				private int FrameCount;
-				private Point point1;
+				private Point drawPoint;
 				private AnimationFinishedCallBack finishedCallBack;
 				private AnimationEventCallBack eventCallBack;
 
@@ -108,8 +108,7 @@ namespace NorriNex
 				/// </summary>
 				public void SetAnimation (string name, bool loop)
 				{
-						OdinAnimation tmp = Animations [name];
-						if (tmp == CurrentAnimation) return;
+						if (Animations [name] == CurrentAnimation) return;
 
 						LoopFrame = 0;
 						HasDoneEvents = false;
@@ -141,19 +140,19 @@ namespace NorriNex
 										}
 										else if (e.name == "setalphamin")
 										{
-												SetAlphaMin ((float)(e.value/100.0f));
+												SetAlphaMin (e.value/100.0f);
 										}
 										else if (e.name == "setalphamax")
 										{
-												SetAlphaMax ((float)(e.value/100.0f));
+												SetAlphaMax (e.value/100.0f);
 										}
 										else if (e.name == "setalpharampspeed")
 										{
-												SetAlphaRampSpeed ((float)(e.value/100.0f));
+												SetAlphaRampSpeed (e.value/100.0f);
 										}
 										else if (e.name == "setalpha")
 										{
-												AlphaValue = (float)(e.value/100.0f);
+												AlphaValue = e.value/100.0f;
 										}
 										else if (e.name == "setloopdestination")
 										{
@@ -191,19 +190,19 @@ namespace NorriNex
 										}
 										else if (e.name == "setalphamin")
 										{
-												SetAlphaMin ((float)(e.value/100.0f));
+												SetAlphaMin (e.value/100.0f);
 										}
 										else if (e.name == "setalphamax")
 										{
-												SetAlphaMax ((float)(e.value/100.0f));
+												SetAlphaMax (e.value/100.0f);
 										}
 										else if (e.name == "setalpharampspeed")
 										{
-												SetAlphaRampSpeed ((float)(e.value/100.0f));
+												SetAlphaRampSpeed (e.value/100.0f);
 										}
 										else if (e.name == "setalpha")
 										{
-												AlphaValue = (float)(e.value/100.0f);
+												AlphaValue = e.value/100.0f;
 										}
 										else if (e.name == "setloopdestination")
 										{
@@ -274,19 +273,19 @@ namespace NorriNex
 												}
 												else if (e.name == "setalphamin")
 												{
-														SetAlphaMin ((float)(e.value/100.0f));
+														SetAlphaMin (e.value/100.0f);
 												}
 												else if (e.name == "setalphamax")
 												{
-														SetAlphaMax ((float)(e.value/100.0f));
+														SetAlphaMax (e.value/100.0f);
 												}
 												else if (e.name == "setalpharampspeed")
 												{
-														SetAlphaRampSpeed ((float)(e.value/100.0f));
+														SetAlphaRampSpeed (e.value/100.0f);
 												}
 												else if (e.name == "setalpha")
 												{
-														AlphaValue = (float)(e.value/100.0f);
+														AlphaValue = e.value/100.0f;
 												}
 												else if (e.name == "setloopdestination")
 												{
@@ -332,17 +331,17 @@ namespace NorriNex
 					
 										DRRectangle rect = SpriteData.GetSourceRectangle (part.img_name);
 					
-										point1.X = (int)position.X;
-										point1.Y = (int)position.Y;
+										drawPoint.X = (int)position.X;
+										drawPoint.Y = (int)position.Y;
 										if (!ignorecam) {
-												point1.X -= cam.position.X;
-												point1.Y -= cam.position.Y;
+												drawPoint.X -= cam.position.X;
+												drawPoint.Y -= cam.position.Y;
 										}
-										point1.X -= (int)(rect.Width / 2);
-										point1.Y -= (int)(rect.Height / 2);
+										drawPoint.X -= (int)(rect.Width / 2);
+										drawPoint.Y -= (int)(rect.Height / 2);
 					
-										point1.X += part.location.X * flip;
-										point1.Y += part.location.Y;
+										drawPoint.X += part.location.X * flip;
+										drawPoint.Y += part.location.Y;
 					
 										
 										// The hit flash draws fully opaque for four draw calls,
@@ -350,23 +349,23 @@ namespace NorriNex
 										// per part drawn, not per update.
 										if (IsTakingHit && TakeHitFrame <= 3) 
 										{
-												Textures.draw(SpriteData.Texture, new DRRectangle(point1.X, point1.Y, rect.Width, rect.Height), rect, new Color(255,255,255,255), 0f, 1.0f, false, false, true);
+												Textures.draw(SpriteData.Texture, new DRRectangle(drawPoint.X, drawPoint.Y, rect.Width, rect.Height), rect, new Color(255,255,255,255), 0f, 1.0f, false, false, true);
 												TakeHitFrame++;
 										}
 										else if (IsTakingHit && TakeHitFrame<=6 && TakeHitFrame >=4)
 										{
-												Textures.draw(SpriteData.Texture, new DRRectangle(point1.X, point1.Y, rect.Width, rect.Height), rect, new Color(255,255,255,127), 0f, 1.0f, false, false, true);
+												Textures.draw(SpriteData.Texture, new DRRectangle(drawPoint.X, drawPoint.Y, rect.Width, rect.Height), rect, new Color(255,255,255,127), 0f, 1.0f, false, false, true);
 												IsTakingHit = false;
 										}
 										else if (AlphaRamp || AlphaValue < 1.0f)
 										{
 												Textures.draw(SpriteData.Texture, 
-														new DRRectangle(point1.X, point1.Y, rect.Width, rect.Height),
+														new DRRectangle(drawPoint.X, drawPoint.Y, rect.Width, rect.Height),
 														rect, new Color(255,255,255,(int)(byte)(AlphaValue*255)), 0f, 1.0f, false, false, false);
 										}
 										else 
 										{
-												Textures.draw(SpriteData.Texture, new DRRectangle(point1.X, point1.Y, rect.Width, rect.Height), rect, new Color(255,255,255,255), 0f, 1.0f, false, false, false);
+												Textures.draw(SpriteData.Texture, new DRRectangle(drawPoint.X, drawPoint.Y, rect.Width, rect.Height), rect, new Color(255,255,255,255), 0f, 1.0f, false, false, false);
 										}					
 								}	
 						}
@@ -412,16 +411,15 @@ namespace NorriNex
 						{
 								BinaryReader br = new BinaryReader (fileStream);
  
-								int tmp = br.ReadInt32();
+								int version = br.ReadInt32();
 								OdinAnimationSet anim = new OdinAnimationSet(sheet, fcb, ecb);
-								switch (tmp) 
+								switch (version) 
 								{
 										case 0:
 										{
-												int numevents, numsplines;
-												numevents = br.ReadInt32();
+												int numevents = br.ReadInt32();
 												br.BaseStream.Position += numevents;
-												numsplines = br.ReadInt32();
+												int numsplines = br.ReadInt32();
 												br.BaseStream.Position += numsplines;
 
 												int numanimations = br.ReadInt32();

@@ -29,14 +29,14 @@ namespace NorriNex
         /// </summary>
         public void Serialize(BinaryWriter bw)
         {
-            bw.Write((int)0); //no timed collision events yet
-            bw.Write((int)name.Length);
+            bw.Write(0); //no timed collision events yet
+            bw.Write(name.Length);
             if (name.Length > 0)
             {
                 bw.Write(name.ToCharArray());
             }
-            bw.Write((int)value);
-            bw.Write((int)valuetype);
+            bw.Write(value);
+            bw.Write(valuetype);
         }
 
         public void Deserialize(BinaryReader br)
@@ -52,9 +52,8 @@ namespace NorriNex
 
                         if (numLettersName > 0)
                         {
-                            char[] charstemp = new char[numLettersName];
-                            charstemp = br.ReadChars(numLettersName);
-                            this.name = new string(charstemp);
+                            char[] nameChars = br.ReadChars(numLettersName);
+                            this.name = new string(nameChars);
                         }
                         else
                         {

@@ -61,8 +61,8 @@ namespace NorriNex {
 
 				public void Deserialize(BinaryReader br, bool flipped)
 				{
-						int tmp = br.ReadInt32();
-						switch (tmp) 
+						int version = br.ReadInt32();
+						switch (version) 
 						{
 								case 0: break;
 								case 1: 
@@ -85,8 +85,7 @@ namespace NorriNex {
 						int strlen = br.ReadInt32();
 						if (strlen > 0) 
 						{
-								char[] str = new char[strlen];
-								str = br.ReadChars (strlen);
+								char[] str = br.ReadChars (strlen);
 								name = new string (str);
 						}
 						else 

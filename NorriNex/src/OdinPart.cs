@@ -50,48 +50,43 @@ namespace NorriNex {
 
 				public void Deserialize(BinaryReader br, bool flipped)
 				{
-						int tmp = br.ReadInt32();
+						int version = br.ReadInt32();
 						// Non-zero versions return with nothing read, which leaves the stream
 						// misaligned.
-						if (tmp != 0)
+						if (version != 0)
 								return;
 
-						char[] str1 = null;
-						int strlen1 = br.ReadInt32();
-						if (strlen1 > 0) {
-								str1 = new char[strlen1];
-								str1 = br.ReadChars (strlen1);
+						char[] labelChars = null;
+						int labelLength = br.ReadInt32();
+						if (labelLength > 0) {
+								labelChars = br.ReadChars (labelLength);
 						}
 						else 
-								str1 = new char[0];
+								labelChars = new char[0];
 
-						char[] str2 = null;
-						int strlen2 = br.ReadInt32();
-						if (strlen2 > 0) {
-								str2 = new char[strlen2];
-								str2 = br.ReadChars (strlen2);
+						char[] imageChars = null;
+						int imageLength = br.ReadInt32();
+						if (imageLength > 0) {
+								imageChars = br.ReadChars (imageLength);
 						}
 						else 
 								throw new Exception("Part with no img name, aborting!");
 
-						int i = br.ReadInt32();
+						index = br.ReadInt32();
 
-						img_name = new string(str2);
+						img_name = new string(imageChars);
 						// Flipped animations swap "left" for "right" in the image name, or else
 						// "right" for "left", so mirrored sprites are used. Every occurrence is
 						// replaced.
 						if (flipped) {
-								int z = img_name.IndexOf("left");
-								if (z != -1)
+								if (img_name.IndexOf("left") != -1)
 										img_name = img_name.Replace("left", "right");
 								else {
-										z = img_name.IndexOf("right");
-										if (z != -1)
+										if (img_name.IndexOf("right") != -1)
 												img_name = img_name.Replace("right", "left");
 								}
 						}
-						index = i;
-						label = new string(str1);
+						label = new string(labelChars);
 
 						location.X = br.ReadInt32();
 						location.Y = br.ReadInt32();
